@@ -1,0 +1,6 @@
+namespace Minovel.OS.Contracts.Auth;
+
+public sealed class OsOwnSecurityRequest
+{
+    public string AccessToken { get; init; } = string.Empty;
+}

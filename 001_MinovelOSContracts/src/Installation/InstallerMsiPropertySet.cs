@@ -1,0 +1,54 @@
+using System.Text;
+
+namespace Minovel.OS.Contracts.Installation;
+
+public sealed record InstallerMsiPropertySet
+{
+    public IReadOnlyList<InstallerMsiProperty> Properties { get; init; } = Array.Empty<InstallerMsiProperty>();
+
+    /// <summary>
+    /// Duplicate names differing only by case throw, since the dictionary keys ignore case.
+    /// </summary>
+    public IReadOnlyDictionary<string, string> AsDictionary()
+        => Properties.ToDictionary(property => property.Name, property => property.Value, StringComparer.OrdinalIgnoreCase);
+
+    public string ToCommandLineArguments()
+    {
+        return string.Join(
+            " ",
+            Properties.Select(property => $"{property.Name}={QuoteArgumentValue(property.Value)}"));
+    }
+
+    /// <summary>
+    /// Quoted values escape double quotes and backslashes with a backslash.
+    /// </summary>
+    private static string QuoteArgumentValue(string value)
+    {
+        if (!RequiresQuoting(value))
+        {
+            return value;
+        }
+
+        var builder = new StringBuilder();
+        builder.Append('"');
+
+        foreach (var character in value)
+        {
+            if (character is '"' or '\\')
+            {
+                builder.Append('\\');
+            }
+
+            builder.Append(character);
+        }
+
+        builder.Append('"');
+        return builder.ToString();
+    }
+
+    /// <summary>
+    /// Empty values are quoted so NAME="" still passes an explicit empty value.
+    /// </summary>
+    private static bool RequiresQuoting(string value)
+        => value.Length == 0 || value.Any(char.IsWhiteSpace);
+}
