@@ -34,8 +34,3 @@ public sealed record DesktopMaintenancePresence(
     /// </summary>
     public string ExecutableSha256 { get; init; } = string.Empty;
 }
-
-public sealed record DesktopMaintenancePresenceSnapshot(
-    DateTimeOffset SampledUtc,
-    bool CoverageUnknown,
-    IReadOnlyList<DesktopMaintenancePresence> Instances);

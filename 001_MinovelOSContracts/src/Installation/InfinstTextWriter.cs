@@ -231,15 +231,15 @@ public sealed class InfinstTextWriter
     }
 
     /// <summary>
-    /// Adds either a signature built from plan.Signature or, when the status is Missing, the plan's
+    /// Adds either a signature built from plan.Signature or, when the status is Unsigned, the plan's
     /// raw "Signature" section if it has one. If neither applies, no Signature section is written.
     /// </summary>
     private static void AddSignatureSection(
         InstallPlan plan,
         Dictionary<string, IReadOnlyDictionary<string, string>> sections)
     {
-        // With a Missing status, the typed signature fields are not used at all.
-        if (plan.Signature.Status == InfinstSignatureStatus.Missing)
+        // With an Unsigned status, the typed signature fields are not used at all.
+        if (plan.Signature.Status == InfinstSignatureStatus.Unsigned)
         {
             if (plan.Sections.TryGetValue("Signature", out var values))
             {

@@ -53,7 +53,7 @@ public sealed class InstallDryRunBuilder
             findings.Add(InstallDryRunFinding.Blocking(
                 "BLOCKING_EXECUTION_STEP",
                 blockingStep.Details,
-                step: blockingStep.Id,
+                relatedStepId: blockingStep.Id,
                 recommendedSetupLevel: GetRecommendedSetupLevel(blockingStep),
                 recommendedAction: GetRecommendedAction(blockingStep)));
         }

@@ -239,11 +239,12 @@ public enum InstallerBundlePackageKind
 public enum InstallerBundleUiMode
 {
     /// <summary>
-    /// These are the two UI options for the bundle: the standard bootstrapper with a separate setup
-    /// UI, or a custom bootstrapper application.
+    /// These are the UI options for the bundle: the standard bootstrapper with a separate setup
+    /// UI, a custom bootstrapper application, or one fully embedded UI.
     /// </summary>
     StandardBurnWithExternalSetupUi,
     CustomBootstrapperApplication,
+    FullyEmbedded,
 }
 
 public enum InfinstIssueSeverity
@@ -257,4 +258,5 @@ public enum InfinstSignatureStatus
     Unsigned,
     Incomplete,
     Present,
+    Declared,
 }
