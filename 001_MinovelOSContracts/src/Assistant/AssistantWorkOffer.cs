@@ -1,5 +1,3 @@
-using Minovel.OS.Contracts.Business;
-
 namespace Minovel.OS.Contracts.Assistant;
 
 public sealed record AssistantWorkOffer
@@ -11,9 +9,9 @@ public sealed record AssistantWorkOffer
 
     public string AssistantRole { get; init; } = "Könyvelő Asszisztens";
 
-    public string WorkerId { get; init; } = WorkerIds.Accountant;
+    public string WorkerId { get; init; } = TerritorialWorkerIds.Accountant;
 
-    public string TerritoryId { get; init; } = WorkerIds.Accounting;
+    public string TerritoryId { get; init; } = TerritorialWorkerIds.AccountingTerritory;
 
     /// <summary>
     /// Nullable but defaults to an empty string, so empty and null both mean no work pattern.

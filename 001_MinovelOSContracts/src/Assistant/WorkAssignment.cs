@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.Json.Serialization;
 
 namespace Minovel.OS.Contracts.Assistant;
 
@@ -15,6 +16,7 @@ public enum WorkExecutionMode
     AutomaticWithinLimits = 3
 }
 
+[JsonConverter(typeof(JsonStringEnumConverter<WorkRecurrenceKind>))]
 public enum WorkRecurrenceKind
 {
     Once = 0,
@@ -22,7 +24,9 @@ public enum WorkRecurrenceKind
     Weekly = 2,
     Monthly = 3,
     ReportOnly = 4,
-    OnDemand = 5
+    OnDemand = 5,
+    EveryMinutes = 6,
+    EveryHours = 7
 }
 
 /// <summary>
@@ -106,18 +110,4 @@ public sealed record StopWorkAssignmentCommand : ToolCommandEnvelope
 {
     public required string WorkerId { get; init; }
     public string Reason { get; init; } = string.Empty;
-}
-
-/// <summary>
-/// Running, Paused and Stopped are independent flags; nothing here prevents more than one being
-/// true.
-/// </summary>
-public sealed record WorkAssignmentProjection
-{
-    public required WorkAssignment Assignment { get; init; }
-    public bool Running { get; init; }
-    public bool Paused { get; init; }
-    public bool Stopped { get; init; }
-    public DateTimeOffset? LastPlannedUtc { get; init; }
-    public string RedactedSummary { get; init; } = string.Empty;
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.Json.Serialization;
 
 namespace Minovel.OS.Contracts.Assistant;
 
@@ -7,7 +8,9 @@ namespace Minovel.OS.Contracts.Assistant;
 /// Values are spaced by ten so stages can be inserted between them; ExplicitlyConfirmed at 35
 /// already sits between UserResponded and WorkCycleOpen. Ordering by numeric value follows
 /// conversation progress.
+/// DelegateThis, Recommendation and Working are the stages named by WorkConversationStageLabels.
 /// </summary>
+[JsonConverter(typeof(JsonStringEnumConverter<WorkConversationStage>))]
 public enum WorkConversationStage
 {
     Unknown = 0,
@@ -22,7 +25,10 @@ public enum WorkConversationStage
     ExecutionValidated = 80,
     OutcomeRecorded = 90,
     ReportPresented = 100,
-    Closed = 110
+    Closed = 110,
+    DelegateThis = 120,
+    Recommendation = 130,
+    Working = 140
 }
 
 public sealed record WorkContextRequest

@@ -23,14 +23,6 @@ public enum WorkResponsibilityLevel
     PersistentOutcome
 }
 
-[JsonConverter(typeof(JsonStringEnumConverter<WorkRecurrenceKind>))]
-public enum WorkRecurrenceKind
-{
-    EveryMinutes,
-    EveryHours,
-    Daily
-}
-
 [JsonConverter(typeof(JsonStringEnumConverter<WorkAutonomyLevel>))]
 public enum WorkAutonomyLevel
 {
@@ -38,14 +30,6 @@ public enum WorkAutonomyLevel
     Prepare,
     ExecuteAfterApproval,
     PreauthorizedExecute
-}
-
-[JsonConverter(typeof(JsonStringEnumConverter<WorkConversationStage>))]
-public enum WorkConversationStage
-{
-    DelegateThis,
-    Recommendation,
-    Working
 }
 
 [JsonConverter(typeof(JsonStringEnumConverter<WorkAssignmentLifecycleStatus>))]
@@ -121,7 +105,8 @@ public enum WorkPatternMaturity
     Candidate,
     Productized,
     Verified,
-    Mature
+    Mature,
+    ExplicitOneTime
 }
 
 /// <summary>

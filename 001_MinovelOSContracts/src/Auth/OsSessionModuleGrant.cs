@@ -1,5 +1,3 @@
-using Minovel.OS.Contracts.Business;
-
 namespace Minovel.OS.Contracts.Auth;
 
 /// <summary>

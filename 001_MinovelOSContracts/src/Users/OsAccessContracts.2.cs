@@ -41,6 +41,7 @@ public enum RegistrationEvidenceState
     Missing,
     Unavailable,
     Invalid,
+    None,
 }
 
 /// <summary>
