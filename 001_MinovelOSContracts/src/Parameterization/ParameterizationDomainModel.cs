@@ -4,7 +4,7 @@ namespace Minovel.OS.Contracts.Parameterization;
 public sealed record ParameterizationCase
 {
     /// <summary>Stable summary schema/version.</summary>
-    public string SchemaVersion { get; init; } = ParameterizationSchemaVersions.CaseSummaryV1;
+    public string SchemaVersion { get; init; } = ParameterizationContractSchemas.CaseV1;
 
     /// <summary>Case id.</summary>
     public required string CaseId { get; init; }

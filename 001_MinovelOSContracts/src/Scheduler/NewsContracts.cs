@@ -46,7 +46,8 @@ public enum NewsSourceRunStatus
     NeverRun,
     Success,
     Warning,
-    Failed
+    Failed,
+    Unknown
 }
 
 /// <summary>

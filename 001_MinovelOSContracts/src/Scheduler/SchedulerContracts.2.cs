@@ -71,32 +71,11 @@ public enum ModuleLaunchAction
 }
 
 /// <summary>
-/// Members have no explicit numbers, but the names are what gets serialized.
-/// </summary>
-[JsonConverter(typeof(JsonStringEnumConverter))]
-public enum SchedulerTargetKind
-{
-    Global,
-    Company,
-    Module,
-    User,
-    Custom
-}
-
-/// <summary>
-/// Event severity has no Success level. Notification severity below has one.
+/// Event severity has no Success level. SchedulerNotificationSeverity has one.
 /// </summary>
 public enum SchedulerEventSeverity
 {
     Info,
-    Warning,
-    Error
-}
-
-public enum SchedulerNotificationSeverity
-{
-    Info,
-    Success,
     Warning,
     Error
 }

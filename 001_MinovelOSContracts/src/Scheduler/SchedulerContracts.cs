@@ -37,6 +37,7 @@ public enum SchedulerNotificationSeverity
     /// reordering the members does not.
     /// </summary>
     Info,
+    Success,
     Warning,
     /// <summary>
     /// Only Warning and Error go beyond the default Info; a notification keeps Info unless the
