@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace Minovel.OS.Contracts.Declarations;
 
 /// <summary>
@@ -65,12 +67,12 @@ public static class DeclarationDeadlineContract
     /// Idempotency key for a user's daily local notification-date summary.
     /// </summary>
     public static string DailyNotificationKey(Guid userId, DateOnly notificationDate)
-        => $"declaration-deadline:{userId:N}:daily:{notificationDate:yyyy-MM-dd}";
+        => string.Create(CultureInfo.InvariantCulture, $"declaration-deadline:{userId:N}:daily:{notificationDate:yyyy-MM-dd}");
 
     /// <summary>
     /// Idempotency key for a declaration-deadline notification
     /// (one per user × due date × stage).
     /// </summary>
     public static string NotificationKey(Guid userId, DateOnly due, DeclarationDeadlineStage stage)
-        => $"declaration-deadline:{userId:N}:{due:yyyy-MM-dd}:{stage}";
+        => string.Create(CultureInfo.InvariantCulture, $"declaration-deadline:{userId:N}:{due:yyyy-MM-dd}:{stage}");
 }

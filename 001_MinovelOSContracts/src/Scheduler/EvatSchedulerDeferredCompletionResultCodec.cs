@@ -68,13 +68,13 @@ public static class EvatSchedulerDeferredCompletionResultCodec
             return false;
 
         // Every output needs a non-empty run id, query type and summary, and there must be exactly
-        // one output per ticket child; an empty output list passes only when the ticket has no
-        // children.
+        // one output per ticket child, matched by background run id.
         return result.Outputs.All(output =>
                    output is not null &&
                    output.BackgroundRunId != Guid.Empty &&
                    !string.IsNullOrWhiteSpace(output.QueryType) &&
                    !string.IsNullOrWhiteSpace(output.Summary)) &&
-               result.Outputs.Count == result.Ticket.Children.Count;
+               result.Outputs.Select(output => output.BackgroundRunId).Order()
+                   .SequenceEqual(result.Ticket.Children.Select(child => child.BackgroundRunId).Order());
     }
 }
