@@ -27,6 +27,9 @@ public sealed record CommissioningTestRunSnapshot
 
     public required string RequestedBy { get; init; }
 
+    /// <summary>
+    /// Defaults to an empty string, so an unset summary is never null.
+    /// </summary>
     public string Summary { get; init; } = string.Empty;
 
     public string? ResultArtifactName { get; init; }

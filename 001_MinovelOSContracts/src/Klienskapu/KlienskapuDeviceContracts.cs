@@ -32,4 +32,5 @@ public enum KlienskapuAccessChannel
     CloudEndpoint = 4,
     Mediated = 5,
     Unknown = 6,
+    PublicClientMaintenanceHealth = 7,
 }

@@ -8,6 +8,10 @@ using System.Collections.Generic;
 
 namespace Minovel.OS.Contracts.Klienskapu;
 
+/// <summary>
+/// Response body wrapping the device list; the list is required, so it is always present, possibly
+/// empty.
+/// </summary>
 public sealed record KlienskapuDeviceListResponse
 {
     public required IReadOnlyList<KlienskapuDeviceSummary> Devices { get; init; }
@@ -18,10 +22,3 @@ public sealed record KlienskapuWindowsPresence(
     int? WindowsSessionId,
     DateTimeOffset LastSeenUtc,
     bool IsStale);
-
-public sealed record KlienskapuDeviceStatusChangeRequest
-{
-    public string? Actor { get; init; }
-
-    public string? Reason { get; init; }
-}

@@ -7,25 +7,10 @@ using System.Collections.Generic;
 
 namespace Minovel.OS.Contracts.Klienskapu;
 
-public sealed record KlienskapuEventSummary
-{
-    public required long EventId { get; init; }
-
-    public Guid? DeviceId { get; init; }
-
-    public required string EventType { get; init; }
-
-    public required DateTimeOffset CreatedAtUtc { get; init; }
-
-    public string? Actor { get; init; }
-
-    public string? Reason { get; init; }
-
-    public KlienskapuAccessChannel? Channel { get; init; }
-
-    public string? RemoteAddress { get; init; }
-}
-
+/// <summary>
+/// Response body wrapping the audit event list; required, so empty means no events rather than
+/// missing.
+/// </summary>
 public sealed record KlienskapuEventListResponse
 {
     public required IReadOnlyList<KlienskapuEventSummary> Events { get; init; }

@@ -51,6 +51,7 @@ public sealed record NavOpgTargetRow
     /// were.
     /// </summary>
     public IReadOnlyList<string> DefaultedFields { get; init; } = System.Array.Empty<string>();
+    public bool EReceiptTransferEnabled => false;
 }
 
 /// <summary>
@@ -62,4 +63,5 @@ public sealed record NavOpgPreparationIssue(string Code, NavOpgIssueKind Kind, s
     public string? ElementName { get; init; }
     public int? LineNumber { get; init; }
     public int? LinePosition { get; init; }
+    public bool EReceiptTransferEnabled => false;
 }

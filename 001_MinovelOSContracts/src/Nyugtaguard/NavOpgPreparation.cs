@@ -16,23 +16,6 @@ public enum NavOpgTargetSource
     EReceipt
 }
 
-public sealed record NavOpgTargetRow(
-    int RecordIndex,
-    int? ItemIndex,
-    NavOpgTargetSource SourceEntry)
-{
-    public bool EReceiptTransferEnabled => false;
-}
-
-public sealed record NavOpgPreparationIssue(
-    NavOpgIssueKind Kind,
-    int? RecordIndex,
-    int? ItemIndex,
-    NavOpgTargetSource? SourceEntry)
-{
-    public bool EReceiptTransferEnabled => false;
-}
-
 public sealed record NavOpgPreparationResult(
     IReadOnlyList<NavOpgTargetRow> Rows,
     IReadOnlyList<NavOpgPreparationIssue> Issues)

@@ -34,25 +34,3 @@ public enum NyugtaguardNavEnvironment
     Test,
     Production,
 }
-
-public enum NavOpgIssueKind
-{
-    Information,
-    Warning,
-    Error,
-    Unsupported,
-}
-
-/// <summary>
-/// AlreadyPresent means nothing was transferred because the data already existed. It is different
-/// from Applied.
-/// </summary>
-public enum NavOpgTransferState
-{
-    Disabled,
-    Blocked,
-    Conflict,
-    Applied,
-    AlreadyPresent,
-    Failed,
-}
