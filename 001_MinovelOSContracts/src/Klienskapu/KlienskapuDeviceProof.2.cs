@@ -125,7 +125,7 @@ public static class KlienskapuDeviceProof
         ArgumentException.ThrowIfNullOrWhiteSpace(pathAndQuery);
 
         var trimmed = pathAndQuery.Trim();
-        if (Uri.TryCreate(trimmed, UriKind.Absolute, out var uri))
+        if (Uri.TryCreate(trimmed, UriKind.Absolute, out var uri) && !uri.IsFile)
         {
             trimmed = uri.GetComponents(UriComponents.PathAndQuery, UriFormat.UriEscaped);
         }
