@@ -52,12 +52,14 @@ public sealed record AssistantWorkOffer
 
     /// <summary>
     /// Not creatable from the work center takes priority over the unavailable reason; when
-    /// creatable with no reason, the ready-suggestion text is shown.
+    /// the assignment can start, the ready-suggestion text is shown.
     /// </summary>
     public string AssignmentActionHint =>
         !CanCreateFromWorkCenter
             ? "Ezt a figyelést az érintett bevallási folyamatban lehet bekapcsolni."
-            : AssignmentUnavailableReason ?? "A kiválasztott munkából kész javaslatot mutatok.";
+            : CanAssignInCurrentContext
+                ? "A kiválasztott munkából kész javaslatot mutatok."
+                : AssignmentUnavailableReason ?? string.Empty;
 
     /// <summary>
     /// Defaults to requiring explicit approval.

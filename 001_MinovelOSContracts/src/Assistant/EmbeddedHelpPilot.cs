@@ -91,7 +91,7 @@ public static class EmbeddedHelpPilot
         // Keeps at most the first 40 characters, then only ASCII letters, digits, '.', '+' and
         // '-'; "1.2.3 (beta)" becomes "1.2.3beta".
         var version = new string(productVersion.Take(40).Where(c => char.IsAsciiLetterOrDigit(c) || c is '.' or '+' or '-').ToArray());
-        // An empty result, for example from "(dev)", is sent as "0.0.0" so the parameter is never
+        // An empty result, for example from "( )", is sent as "0.0.0" so the parameter is never
         // blank.
         if (version.Length == 0) version = "0.0.0";
         return new Uri(
