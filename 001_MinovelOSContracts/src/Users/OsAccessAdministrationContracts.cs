@@ -85,14 +85,20 @@ public static class OsAccessFunctionKey
         functionCode = NormalizeFunction(value[(index + 1)..]);
         // Parts that are only whitespace, such as " /x", pass the position check but trim to
         // empty, so they still fail here.
-        return sourceCode.Length > 0 && functionCode.Length > 0;
+        if (sourceCode.Length > 0 && functionCode.Length > 0)
+        {
+            return true;
+        }
+
+        sourceCode = functionCode = string.Empty;
+        return false;
     }
 
     /// <summary>Hiányzó vagy hibás forráskód esetén az alapértelmezett (eVAT) hatókört használja.</summary>
     public static string Normalize(string value, string defaultSource = "EVAT")
         => TryParse(value, out string source, out string function)
             ? Compose(source, function)
-            : Compose(defaultSource, value);
+            : Compose(defaultSource, value?[(value.LastIndexOf(Separator) + 1)..]);
 
     /// <summary>
     /// The null-conditional turns a null part into an empty string instead of throwing.
