@@ -96,6 +96,15 @@ public class ParameterizationNamedPipeProtocolTests
     }
 
     [Fact]
+    public void Every_route_constant_is_in_the_route_list()
+    {
+        var constants = typeof(ParameterizationRoutes).GetFields().Where(field => field.IsLiteral)
+            .Select(field => (string)field.GetRawConstantValue()!);
+
+        Assert.True(ParameterizationRoutes.All.SetEquals(constants));
+    }
+
+    [Fact]
     public void Capability_names_match_without_case()
     {
         Assert.Contains("evat.parameterization.trialexecute", ParameterizationCapabilities.Supported);
