@@ -35,9 +35,9 @@ public sealed record InstallPortFallbackPolicy
         for (var index = 0; index < attempt; index++)
         {
             candidate += Step;
-            // For SqlServer, landing exactly on 1434 adds one more step and shifts every later
-            // candidate. From 1432, attempt 2 gives 1435 and attempt 3 gives 1436.
-            if (purpose == InstallationPortPurpose.SqlServer && candidate == 1434)
+            // For SqlServer, landing on 1434 or 1435 (the Browser and compatibility ports) adds
+            // steps and shifts every later candidate. From 1432, attempt 2 gives 1436.
+            while (purpose == InstallationPortPurpose.SqlServer && candidate is 1434 or 1435)
             {
                 candidate += Step;
             }

@@ -150,13 +150,13 @@ public sealed class InstallerMsiPropertyBuilder
     }
 
     /// <summary>
-    /// Only these exact spellings count as loopback; other 127.x addresses or bracketed forms do
-    /// not match.
+    /// Only these exact spellings count as loopback; other 127.x addresses do not match. Uri.Host
+    /// keeps the brackets of an IPv6 address.
     /// </summary>
     private static bool IsLocalHost(string host)
         => host.Equals("localhost", StringComparison.OrdinalIgnoreCase)
             || host.Equals("127.0.0.1", StringComparison.OrdinalIgnoreCase)
-            || host.Equals("::1", StringComparison.OrdinalIgnoreCase);
+            || host.Equals("[::1]", StringComparison.OrdinalIgnoreCase);
 
     /// <summary>
     /// Client installs take precedence; any "server" hint in service mode, profile id or placement

@@ -20,7 +20,7 @@ public sealed record InstallerMsiPropertySet
     }
 
     /// <summary>
-    /// Quoted values escape double quotes and backslashes with a backslash.
+    /// Quoted values double each double quote, as msiexec reads them; backslashes stay as they are.
     /// </summary>
     private static string QuoteArgumentValue(string value)
     {
@@ -34,9 +34,9 @@ public sealed record InstallerMsiPropertySet
 
         foreach (var character in value)
         {
-            if (character is '"' or '\\')
+            if (character == '"')
             {
-                builder.Append('\\');
+                builder.Append('"');
             }
 
             builder.Append(character);
