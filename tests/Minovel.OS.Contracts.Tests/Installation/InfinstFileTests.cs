@@ -61,14 +61,15 @@ public sealed class InfinstFileTests
     [Fact]
     public void Write_ParsedPlan_ReadsBackToTheSamePlan()
     {
-        var plan = InstallTestData.ParseSingleMachine(Valid + "\n[Signature]\nAlgorithm=SHA256-RSA\nSignatureValue=AAEC\n[Zeta]\nA=1\n[Mobile]\nB=2");
+        var plan = InstallTestData.ParseSingleMachine(Valid.Replace("SchemaVersion=1", "SchemaVersion=1\nCreatedAt=2026-12-18T10:00:00+01:00") + "\n[Signature]\nAlgorithm=SHA256-RSA\nSignatureValue=AAEC\n[Zeta]\nA=1\n[Mobile]\nB=2");
 
         var text = new InfinstTextWriter().Write(plan);
         var reread = new InfinstParser().Parse(text);
 
         Assert.True(reread.Succeeded);
         Assert.Empty(reread.Issues);
-        Assert.Equal(plan.OS, reread.Plan!.OS);
+        Assert.Equal(new DateTimeOffset(2026, 12, 18, 9, 0, 0, TimeSpan.Zero), reread.Plan!.File.CreatedAt);
+        Assert.Equal(plan.OS, reread.Plan.OS);
         Assert.Equal(plan.SQL, reread.Plan.SQL);
         Assert.Equal(InfinstSignatureStatus.Declared, reread.Plan.Signature.Status);
         Assert.True(text.IndexOf("[Signature]", StringComparison.Ordinal) < text.IndexOf("[Zeta]", StringComparison.Ordinal));
