@@ -1,13 +1,13 @@
-/*
- * Enumerates the phases of a host release download.
- */
-namespace Minovel.eVAT.Setup.PackageEntry
+namespace Minovel.eVAT.Setup.PackageEntry;
+
+/// <summary>
+/// The order of the values follows the setup flow: check the manifest, download, verify, then check
+/// the cached core.
+/// </summary>
+internal enum HostReleaseDownloadPhase
 {
-    internal enum HostReleaseDownloadPhase
-    {
-        CheckingManifest,
-        Downloading,
-        Verifying,
-        CheckingCachedCore
-    }
+    CheckingManifest,
+    Downloading,
+    Verifying,
+    CheckingCachedCore
 }

@@ -69,6 +69,7 @@ internal sealed class HostReleasePackageDownloader
         {
             // Deliberately do not read or history-search any manifest for this artifact.
             manifestUri = new Uri(hostRoot, $"{version}/app.zip");
+            manifest = JsonDocument.Parse("""{"artifacts":[{"id":"app.zip","role":"core","fileName":"app.zip"}]}""");
         }
         else
         {
@@ -116,11 +117,12 @@ internal sealed class HostReleasePackageDownloader
             // The hash must be hex of SHA-256 length, and a declared size must fall in the range 0
             // to 20 GiB inclusive.
             if (!Hash.IsMatch(hash) || (size is { } verified && (verified is < 0 or > FileLimit))) throw new InvalidDataException("A host kiadásjegyzéke érvénytelen.");
-            var expectedSize = size ?? long.Parse(new Uri(folder, "app.zip.meta").AbsolutePath.Split('/').Reverse().Take(2).Last(), System.Globalization.CultureInfo.InvariantCulture);
+            var expectedSize = size ?? long.Parse(System.Text.Encoding.UTF8.GetString(await ReadLimitedAsync(new Uri(folder, "app.zip.meta"), cancellationToken).ConfigureAwait(false)), System.Globalization.CultureInfo.InvariantCulture);
             // The cache file name combines the hash and the size, so bytes with a different pin
             // can never be reused. Only the core is ever cached.
             var cachePath = protectedCache is null || role != "core" ? null : Path.Combine(protectedCache, version, $"{hash}-{expectedSize}.zip");
             var path = Path.Combine(targetDirectory, Path.GetFileName(id));
+            if (cachePath is not null) Directory.CreateDirectory(Path.GetDirectoryName(cachePath)!);
             // The cached file is rechecked in full before use. A file over 20 GiB is not opened at
             // all and falls through to a fresh download.
             if (cachePath is not null && File.Exists(cachePath) && new FileInfo(cachePath).Length <= FileLimit)
@@ -130,7 +132,7 @@ internal sealed class HostReleasePackageDownloader
                     // This re-hashes the whole cached file on every use, so a tampered or
                     // truncated cache entry is caught here.
                     var verifiedCore = await OpenVerifiedCoreAsync(cachePath, expectedSize, hash, cancellationToken).ConfigureAwait(false);
-                    progress?.Invoke(new(verifiedCore.Length, verifiedCore.Length));
+                    progress?.Invoke(new(HostReleaseDownloadPhase.CheckingCachedCore, verifiedCore.Length, verifiedCore.Length));
                     if (openCore) return (cachePath, verifiedCore);
                     using var cached = verifiedCore;
                     await cached.CopyToAsync(File.Create(path), cancellationToken).ConfigureAwait(false);
@@ -169,7 +171,7 @@ internal sealed class HostReleasePackageDownloader
                 if (total > expectedSize) throw new InvalidDataException("A host csomagja nagyobb a vártnál.");
                 algorithm.AppendData(buffer, 0, read);
                 await target.WriteAsync(buffer.AsMemory(0, read), cancellationToken).ConfigureAwait(false);
-                progress?.Invoke(new(total, expectedSize));
+                progress?.Invoke(new(HostReleaseDownloadPhase.Downloading, total, expectedSize));
             }
             await target.FlushAsync(cancellationToken).ConfigureAwait(false);
             // The length and the hash are checked only after the full write and flush. A mismatch

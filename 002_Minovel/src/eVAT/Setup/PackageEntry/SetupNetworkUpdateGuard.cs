@@ -126,7 +126,7 @@ internal static class SetupNetworkUpdateGuard
       "A hálózati karbantartás a külön gépek alkalmazásainak bezárási " +
       "megerősítésére vár." : "A helyi karbantartás kezelői megerősítésre vár.";
     log(waitMessage);
-    Minovel.OS.Contracts.SetupStartupFeedback.BeforeInteraction(waitMessage);
+    SetupStartupFeedback.BeforeInteraction(waitMessage);
     // A caller-supplied confirmServer replaces the dialog, so the decision can be made without
     // opening a window.
     var confirmed = (confirmServer ?? (() => ShowServerConfirmation(prompt))).Invoke();
