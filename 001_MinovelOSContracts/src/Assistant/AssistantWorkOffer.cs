@@ -1,5 +1,3 @@
-using Minovel.OS.Contracts.Business;
-
 namespace Minovel.OS.Contracts.Assistant;
 
 public sealed record AssistantWorkOffer
@@ -11,9 +9,9 @@ public sealed record AssistantWorkOffer
 
     public string AssistantRole { get; init; } = "Könyvelő Asszisztens";
 
-    public string WorkerId { get; init; } = WorkerIds.Accountant;
+    public string WorkerId { get; init; } = TerritorialWorkerIds.Accountant;
 
-    public string TerritoryId { get; init; } = WorkerIds.Accounting;
+    public string TerritoryId { get; init; } = TerritorialWorkerIds.AccountingTerritory;
 
     /// <summary>
     /// Nullable but defaults to an empty string, so empty and null both mean no work pattern.
@@ -54,12 +52,14 @@ public sealed record AssistantWorkOffer
 
     /// <summary>
     /// Not creatable from the work center takes priority over the unavailable reason; when
-    /// creatable with no reason, the ready-suggestion text is shown.
+    /// the assignment can start, the ready-suggestion text is shown.
     /// </summary>
     public string AssignmentActionHint =>
         !CanCreateFromWorkCenter
             ? "Ezt a figyelést az érintett bevallási folyamatban lehet bekapcsolni."
-            : AssignmentUnavailableReason ?? "A kiválasztott munkából kész javaslatot mutatok.";
+            : CanAssignInCurrentContext
+                ? "A kiválasztott munkából kész javaslatot mutatok."
+                : AssignmentUnavailableReason ?? string.Empty;
 
     /// <summary>
     /// Defaults to requiring explicit approval.
