@@ -16,6 +16,7 @@ public enum KlienskapuDeviceStatus
     Approved = 1,
     Blocked = 2,
     Revoked = 3,
+    Verified = 4,
 }
 
 /// <summary>
