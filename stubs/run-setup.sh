@@ -2,7 +2,8 @@
 # Publishes the setup program (Minovel.Setup) for win-x64, starts the stand-ins (stubs/stubs.sh,
 # which says what it changes on this machine), and runs the setup under Wine on its own Xvfb display.
 #   stubs/run-setup.sh [setup arguments...]      e.g. stubs/run-setup.sh --silent
-# It exits with the setup's exit code as Wine passes it on (the low 8 bits: 1603 arrives as 67).
+# It exits with the setup's exit code as Wine passes it on (the low 8 bits: 1603 arrives as 67); a setup
+# still running after $MINOVEL_SETUP_TIMEOUT seconds (default 600, e.g. at an unanswered dialog) is ended.
 # Left behind in $MINOVEL_SETUP_WORK (default /tmp/minovel-setup): the published setup, the Wine prefix
 # (unless WINEPREFIX is given; a new prefix maps the missing Windows UI fonts to DejaVu Sans), a
 # screenshot of the display every second while the setup runs, and the setup's output.
@@ -34,17 +35,19 @@ sleep 1
 
 rm -rf "$WORK/screens"; mkdir -p "$WORK/screens"
 started="$WORK/started"; touch "$started"
-"$WINE" "$WORK/publish/Minovel.Setup.exe" "$@" > "$WORK/setup.out" 2>&1 &
+timeout "${MINOVEL_SETUP_TIMEOUT:-600}" "$WINE" "$WORK/publish/Minovel.Setup.exe" "$@" > "$WORK/setup.out" 2>&1 &
 setup=$!
 shot=0
 while kill -0 $setup 2> /dev/null; do
   shot=$((shot + 1)); import -window root "$WORK/screens/screen-$(printf %03d $shot).png" 2> /dev/null || true; sleep 1
 done
 code=0; wait $setup || code=$?
+/usr/lib/wine/wineserver -w || true
 
-echo "setup output:"; cat "$WORK/setup.out"
+echo "setup output:"; iconv -f CP1252 -t UTF-8 "$WORK/setup.out" || cat "$WORK/setup.out"
 echo "setup exit code (low 8 bits): $code"
 echo "screenshots: $WORK/screens"
 echo "evidence written by this run:"
 find "$WINEPREFIX/drive_c" -path '*Minovel*' -type f -newer "$started" -print
+find "$WINEPREFIX/drive_c" -path '*InstallerEvidence*' -name process.json -newer "$started" -exec cat {} \;
 exit $code

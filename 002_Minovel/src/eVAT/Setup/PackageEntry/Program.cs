@@ -38,7 +38,7 @@ internal static class Program
         if (operation is not null)
         {
             var guard = SetupNetworkUpdateGuard.Check(false, null!, PackageBuildInfo.Version, SetupStartupFeedback.IsSilent(args),
-                message => feedback?.Report(message), operation: operation);
+                message => { Console.Error.WriteLine(message); feedback?.Report(message); }, operation: operation);
             if (!guard.Allowed) return guard.ExitCode;
         }
         var work = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "Minovel.Setup", SetupProcessEvidence.Current!.CorrelationId.ToString("N"))).FullName;
