@@ -103,9 +103,9 @@ internal sealed class HostReleasePackageDownloader
         foreach (var artifact in manifest.RootElement.GetProperty("artifacts").EnumerateArray())
         {
             var id = artifact.GetProperty("id").GetString()!;
-            // Artifacts whose role is not required are skipped. A role listed twice causes each
-            // matching entry to be downloaded in turn, but the method returns after the first one.
-            if (!required.Contains(artifact.GetProperty("role").GetString()! , StringComparer.Ordinal)) continue;
+            // Artifacts of any other role than the requested one are skipped. A role listed twice
+            // causes each matching entry to be downloaded in turn, but the method returns after the first one.
+            if (artifact.GetProperty("role").GetString() != role) continue;
             // Core files live under <version>/. Stable files live under stable/<version>/ and
             // other channels under releases/<version>/, where the folder is keyed by the requested
             // version, not the channel name.

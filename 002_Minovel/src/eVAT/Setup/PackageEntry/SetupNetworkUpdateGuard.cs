@@ -91,11 +91,11 @@ internal static class SetupNetworkUpdateGuard
           Message = $"Szerver: {uri.Host}. " + clientResult.Message
         };
       }
-      catch (Exception exc) when (exc is HttpRequestException or IOException or
+      catch (Exception exc) when (exc is HttpRequestException or IOException or InvalidDataException or
         OperationCanceledException or JsonException or ArgumentException)
       {
-        // Network failures, timeouts, bad status and unparsable JSON all become the same denial
-        // without UserCancelled, so ExitCode is 4.
+        // Network failures, timeouts, bad status, an oversized body and unparsable JSON all become
+        // the same denial without UserCancelled, so ExitCode is 4.
         clientResult = new(false,
           "A szerver futó verziója nem igazolható. Ellenőrizze a szerver és a hálózat " +
           "állapotát, majd először a szerveren frissítsen. " +
