@@ -6,7 +6,7 @@
 #   - adds the line "127.0.0.1 updates.example" to /etc/hosts (once);
 #   - adds a test CA made here to the system store as
 #     /usr/local/share/ca-certificates/minovel-stubs-test-ca.crt and runs update-ca-certificates;
-#   - binds port 443 on 127.0.0.1 while the release host stand-in runs.
+#   - binds port 443 on 127.0.0.1 while the release host stand-in runs (and 44380, 44381 for the others).
 # Everything else it writes stays under $MINOVEL_STUBS_STATE (default /tmp/minovel-stubs).
 # More stand-ins: write a start_<name> function that ends with "launch <name> <command...>", and add
 # <name> to STANDINS; "stop" finds them through their pid files.
@@ -14,7 +14,7 @@ set -euo pipefail
 ROOT="$(cd "$(dirname "$0")/.." && pwd)"
 STATE="${MINOVEL_STUBS_STATE:-/tmp/minovel-stubs}"
 PKI="$STATE/pki"
-STANDINS="release-host"
+STANDINS="release-host server-health device-trust"
 VERSION="$(sed -n 's/.*Version = "\(.*\)";.*/\1/p' "$ROOT/002_Minovel/src/eVAT/Setup/PackageEntry/PackageBuildInfo.cs")"
 
 # launch <name> <command...>: runs the command in the background, its output in $STATE/<name>.log.
@@ -69,6 +69,32 @@ start_release_host() {
   done
   echo "release host stand-in did not answer; see $STATE/release-host.log" >&2
   return 1
+}
+
+# wait_for <name> <url>: waits until the stand-in answers at the URL (any HTTP status).
+wait_for() {
+  for _ in $(seq 1 60); do
+    curl -s -o /dev/null "$2" && return
+    sleep 0.5
+  done
+  echo "$1 stand-in did not answer; see $STATE/$1.log" >&2
+  return 1
+}
+
+# The server health endpoint https://localhost:44380/health of a server that runs $VERSION and is
+# ready for its clients to update; callers pin the thumbprint of $PKI/localhost.crt.
+start_server_health() {
+  server_certificate localhost
+  dotnet build "$ROOT/stubs/ServerHealth/ServerHealth.csproj" -c Release -o "$STATE/server-health" -v q -nologo > "$STATE/server-health.build.log"
+  launch server-health dotnet "$STATE/server-health/ServerHealth.dll" "$PKI/localhost.crt" "$PKI/localhost.key" 44380 "$VERSION"
+  wait_for server-health https://localhost:44380/health
+}
+
+# The device-trust endpoints under http://127.0.0.1:44381/klienskapu/devices/.
+start_device_trust() {
+  dotnet build "$ROOT/stubs/DeviceTrust/DeviceTrust.csproj" -c Release -o "$STATE/device-trust" -v q -nologo > "$STATE/device-trust.build.log"
+  launch device-trust dotnet "$STATE/device-trust/DeviceTrust.dll" 44381
+  wait_for device-trust http://127.0.0.1:44381/klienskapu/devices/verify
 }
 
 stop() {

@@ -1,6 +1,33 @@
 #!/usr/bin/env bash
 # Builds the solution and runs every test suite; exits non-zero when any test fails.
+#   1. dotnet test Minovel.sln: the contracts tests, natively.
+#   2. tests/Minovel.Setup.Tests: published for win-x64 and run under Wine (prefix made once in .wine/ of
+#      this clone) on an Xvfb display of its own, against the stand-ins of stubs/stubs.sh, which says what
+#      it changes on this machine. The stand-ins and the display are stopped at the end.
 set -euo pipefail
 cd "$(dirname "$0")/.."
+ROOT="$PWD"
 
 dotnet test Minovel.sln -c Release
+
+WINE=/usr/lib/wine/wine64
+export WINEPREFIX="$ROOT/.wine" WINEDEBUG=-all
+if [ ! -d "$WINEPREFIX/drive_c" ]; then
+  "$WINE" wineboot -i > /dev/null 2>&1
+  # Wine has none of the Windows UI fonts the setup's window asks for.
+  for font in "Segoe UI" "Microsoft Sans Serif" "Tahoma"; do
+    "$WINE" reg add 'HKCU\Software\Wine\Fonts\Replacements' /v "$font" /d "DejaVu Sans" /f > /dev/null
+  done
+fi
+dotnet publish tests/Minovel.Setup.Tests -r win-x64 --self-contained -c Release -o out/setup-tests -v q -nologo
+
+display=90
+while [ -e "/tmp/.X11-unix/X$display" ] || [ -e "/tmp/.X$display-lock" ]; do display=$((display + 1)); done
+Xvfb ":$display" -screen 0 1024x768x24 > /dev/null 2>&1 &
+xvfb=$!
+trap 'kill $xvfb 2> /dev/null || true; "$ROOT/stubs/stubs.sh" stop' EXIT
+stubs/stubs.sh start
+
+# Under Wine 8, .NET's default exception handling now and then ends the process ("Internal CLR error")
+# when an exception leaves an async method; the earlier implementation does not.
+DISPLAY=":$display" DOTNET_LegacyExceptionHandling=1 "$WINE" out/setup-tests/Minovel.Setup.Tests.exe

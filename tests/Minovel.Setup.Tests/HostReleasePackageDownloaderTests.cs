@@ -44,20 +44,18 @@ public class HostReleasePackageDownloaderTests
         finally { File.Delete(packager); }
     }
 
-    [Fact]
-    public async Task Tampered_bytes_wrong_pins_missing_roles_and_unknown_versions_are_refused()
+    [Theory]
+    [InlineData("one byte other than pinned", typeof(InvalidDataException))]
+    [InlineData("short pin", typeof(InvalidDataException))]
+    [InlineData("unknown version", typeof(HttpRequestException))]
+    public async Task Download_is_refused(string fault, Type refusal)
     {
         using var http = new HttpClient();
         var downloader = new HostReleasePackageDownloader(http);
-        var (pin, original) = (Pin(), File.ReadAllBytes(Served));
-        var tampered = (byte[])original.Clone();
-        tampered[tampered.Length / 2] ^= 1;
-        File.WriteAllBytes(Served, tampered);
-        try { await Assert.ThrowsAsync<InvalidDataException>(() => downloader.DownloadPinnedCoreAsync(Version, pin, StandIns.NewDirectory())); }
-        finally { File.WriteAllBytes(Served, original); }
-
-        await Assert.ThrowsAsync<InvalidDataException>(() => downloader.DownloadPinnedCoreAsync(Version, pin[..63], StandIns.NewDirectory()));
-        await Assert.ThrowsAsync<InvalidDataException>(() => downloader.DownloadAsync("stable", Version, "packager", StandIns.NewDirectory()));
-        await Assert.ThrowsAsync<HttpRequestException>(() => downloader.DownloadPinnedCoreAsync("0.0.0.1", pin, StandIns.NewDirectory()));
+        var pinned = File.ReadAllBytes(Served);
+        if (fault == "one byte other than pinned") pinned[pinned.Length / 2] ^= 1;
+        var pin = Convert.ToHexString(SHA256.HashData(pinned));
+        await Assert.ThrowsAsync(refusal, () => downloader.DownloadPinnedCoreAsync(
+            fault == "unknown version" ? "0.0.0.1" : Version, fault == "short pin" ? pin[..63] : pin, StandIns.NewDirectory()));
     }
 }

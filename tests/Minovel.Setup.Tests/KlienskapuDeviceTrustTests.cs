@@ -10,6 +10,9 @@ public class KlienskapuDeviceTrustTests
 {
     private static (KlienskapuDeviceClient Client, KlienskapuDeviceStateStore Store, HttpClient Http) NewDevice()
     {
+        // Wine 8's bcrypt lacks the key property .NET's RSA reads; there the device key cannot be made at all.
+        try { using var rsa = RSA.Create(2048); rsa.ExportSubjectPublicKeyInfo(); }
+        catch (CryptographicException error) { Assert.Skip("RSA keys are not available on this Windows: " + error.Message); }
         var store = new KlienskapuDeviceStateStore(Path.Combine(StandIns.NewDirectory(), "klienskapu-device.json"));
         var http = new HttpClient { BaseAddress = StandIns.DeviceTrust };
         return (new KlienskapuDeviceClient(http, store), store, http);
@@ -38,6 +41,19 @@ public class KlienskapuDeviceTrustTests
         rsa.ImportPkcs8PrivateKey(Convert.FromBase64String(new DpapiSecretStore().UnprotectFromBase64(state.ProtectedPrivateKey)), out _);
         Assert.Equal(state.ClientPublicKey, Convert.ToBase64String(rsa.ExportSubjectPublicKeyInfo()));
         Assert.DoesNotContain(Convert.ToBase64String(rsa.ExportPkcs8PrivateKey()), state.ProtectedPrivateKey);
+    }
+
+    [Fact]
+    public void Secrets_are_kept_DPAPI_protected_for_this_user_only()
+    {
+        var store = new DpapiSecretStore();
+        var protectedText = store.ProtectToBase64("private key");
+        var tampered = Convert.FromBase64String(protectedText);
+        tampered[^1] ^= 1;
+
+        Assert.DoesNotContain("private key", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(protectedText)));
+        Assert.Equal("private key", store.UnprotectFromBase64(protectedText));
+        Assert.ThrowsAny<CryptographicException>(() => store.UnprotectFromBase64(Convert.ToBase64String(tampered)));
     }
 
     [Fact]

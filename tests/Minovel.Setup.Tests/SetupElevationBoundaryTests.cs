@@ -37,6 +37,8 @@ public class SetupElevationBoundaryTests
         child.AttachEvidence(runId.ToString());
         child.Record("evidence-completed", childKind: kind);
         child.Complete(0);
+        // This process is the launcher waiting for the child: a later record of its own goes elsewhere.
+        SetupProcessEvidence.CreateForTest(child.CorrelationId, StandIns.NewDirectory());
         var report = Directory.GetFiles(Path.Combine(root, "ProcessLinks"), "process.json", SearchOption.AllDirectories).Single();
         File.WriteAllText(report, File.ReadAllText(report).Replace("\"role\": \"test\"", "\"role\": \"launcher\""));
         var evidence = Directory.CreateDirectory(Path.Combine(root, kind)).FullName;

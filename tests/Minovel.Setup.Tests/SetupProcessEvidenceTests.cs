@@ -30,17 +30,17 @@ public class SetupProcessEvidenceTests
         launcher.Complete(0);
 
         var folder = new DirectoryInfo(Path.Combine(root, $"{id:N}-{child.ProcessRunId:N}"));
-        var acl = folder.GetAccessControl();
-        Assert.True(acl.AreAccessRulesProtected);
+        var rules = folder.GetAccessControl().GetAccessRules(true, true, typeof(SecurityIdentifier)).Cast<FileSystemAccessRule>().ToArray();
+        Assert.DoesNotContain(rules, rule => rule.IsInherited);
         using (var identity = WindowsIdentity.GetCurrent())
-            Assert.Contains(acl.GetAccessRules(true, false, typeof(SecurityIdentifier)).Cast<FileSystemAccessRule>(), rule => rule.IdentityReference == identity.User);
+            Assert.Contains(rules, rule => rule.IdentityReference == identity.User && rule.FileSystemRights == FileSystemRights.FullControl);
         using var report = JsonDocument.Parse(File.ReadAllText(Path.Combine(folder.FullName, "process.json")));
         Assert.Equal(Environment.ProcessId, report.RootElement.GetProperty("pid").GetInt32());
         Assert.Equal(["process-start", "operation-selected", "process-exit"],
             report.RootElement.GetProperty("events").EnumerateArray().Select(e => e.GetProperty("step").GetString()));
 
         using var zip = Export(launcher, root);
-        Assert.Equal(["chain.json", $"processes/{child.ProcessRunId:N}/process.json", $"processes/{launcher.ProcessRunId:N}/process.json"],
+        Assert.Equal(new[] { "chain.json", $"processes/{child.ProcessRunId:N}/process.json", $"processes/{launcher.ProcessRunId:N}/process.json" }.Order(),
             zip.Entries.Select(e => e.FullName).Order());
         using var chain = JsonDocument.Parse(zip.GetEntry("chain.json")!.Open());
         Assert.Equal(2, chain.RootElement.GetProperty("closedProcessCount").GetInt32());
@@ -60,7 +60,7 @@ public class SetupProcessEvidenceTests
         exporter.Complete(1603);
 
         using var zip = Export(exporter, root);
-        Assert.Equal(["chain.json", $"processes/{exporter.ProcessRunId:N}/process.json"], zip.Entries.Select(e => e.FullName).Order());
+        Assert.Equal([$"processes/{exporter.ProcessRunId:N}/process.json", "chain.json"], zip.Entries.Select(e => e.FullName));
     }
 
     [Theory]

@@ -14,7 +14,7 @@ public class SetupSecretRedactorTests
 
     [Theory]
     [InlineData("setup.exe --password hunter2 -q", "setup.exe --password <redacted> -q")]
-    [InlineData("msiexec /SAPWD=x1 /qn", "msiexec /SAPWD=<redacted> /qn")]
+    [InlineData("MOBILE_RELAY_REGISTRATION_TOKEN=r1 next", "MOBILE_RELAY_REGISTRATION_TOKEN=<redacted> next")]
     [InlineData("Data Source=.;User ID=sa;Initial Catalog=x", "Data Source=.;User ID=<redacted>;Initial Catalog=x")]
     [InlineData("{\"ApiToken\" : \"abc\"}", "{\"ApiToken\" : \"<redacted>\"}")]
     [InlineData("plain text", "plain text")]

@@ -12,14 +12,11 @@ public class SetupStartupFeedbackTests
     [DllImport("user32.dll")]
     private static extern bool IsWindowVisible(nint window);
 
-    private static nint WaitFor(Func<nint> find)
+    private static bool Eventually(Func<bool> condition)
     {
         var watch = Stopwatch.StartNew();
-        for (var found = find(); ; found = find())
-        {
-            if (found != 0 || watch.Elapsed > TimeSpan.FromSeconds(10)) return found;
-            Thread.Sleep(100);
-        }
+        while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(10)) Thread.Sleep(50);
+        return condition();
     }
 
     [Theory]
@@ -41,14 +38,14 @@ public class SetupStartupFeedbackTests
     {
         Assert.Equal("1,50 MB / 3,00 MB (50%)", SetupStartupFeedback.ProgressText(1_500_000, 3_000_000));
         using var feedback = SetupStartupFeedback.Start(update: true, PackageBuildInfo.Version, interactive: true)!;
-        var window = WaitFor(() => FindWindowEx(0, 0, null, "Infotéka frissítés"));
-        Assert.True(IsWindowVisible(window));
+        nint window = 0;
+        Assert.True(Eventually(() => IsWindowVisible(window = FindWindowEx(0, 0, null, "Infotéka frissítés"))));
 
         feedback.Report("A telepítőcsomag letöltése…", 1_500_000, 3_000_000);
-        Assert.NotEqual(0, WaitFor(() => FindWindowEx(window, 0, null, "1,50 MB / 3,00 MB (50%)")));
-        Assert.NotEqual(0, WaitFor(() => FindWindowEx(window, 0, null, "A telepítőcsomag letöltése…")));
+        Assert.True(Eventually(() => FindWindowEx(window, 0, null, "1,50 MB / 3,00 MB (50%)") != 0));
+        Assert.True(Eventually(() => FindWindowEx(window, 0, null, "A telepítőcsomag letöltése…") != 0));
 
         SetupStartupFeedback.BeforeInteraction("A helyi karbantartás kezelői megerősítésre vár.");
-        Assert.Equal(0, FindWindowEx(0, 0, null, "Infotéka frissítés"));
+        Assert.True(Eventually(() => FindWindowEx(0, 0, null, "Infotéka frissítés") == 0));
     }
 }
