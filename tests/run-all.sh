@@ -28,6 +28,4 @@ xvfb=$!
 trap 'kill $xvfb 2> /dev/null || true; "$ROOT/stubs/stubs.sh" stop' EXIT
 stubs/stubs.sh start
 
-# Under Wine 8, .NET's default exception handling now and then ends the process ("Internal CLR error")
-# when an exception leaves an async method; the earlier implementation does not.
-DISPLAY=":$display" DOTNET_LegacyExceptionHandling=1 "$WINE" out/setup-tests/Minovel.Setup.Tests.exe
+DISPLAY=":$display" "$WINE" out/setup-tests/Minovel.Setup.Tests.exe

@@ -47,6 +47,7 @@ public class HostReleasePackageDownloaderTests
     [Theory]
     [InlineData("one byte other than pinned", typeof(InvalidDataException))]
     [InlineData("short pin", typeof(InvalidDataException))]
+    [InlineData("role missing from the manifest", typeof(InvalidDataException))]
     [InlineData("unknown version", typeof(HttpRequestException))]
     public async Task Download_is_refused(string fault, Type refusal)
     {
@@ -55,7 +56,8 @@ public class HostReleasePackageDownloaderTests
         var pinned = File.ReadAllBytes(Served);
         if (fault == "one byte other than pinned") pinned[pinned.Length / 2] ^= 1;
         var pin = Convert.ToHexString(SHA256.HashData(pinned));
-        await Assert.ThrowsAsync(refusal, () => downloader.DownloadPinnedCoreAsync(
-            fault == "unknown version" ? "0.0.0.1" : Version, fault == "short pin" ? pin[..63] : pin, StandIns.NewDirectory()));
+        await Assert.ThrowsAsync(refusal, () => fault == "role missing from the manifest"
+            ? downloader.DownloadAsync("stable", Version, "packager", StandIns.NewDirectory())
+            : downloader.DownloadPinnedCoreAsync(fault == "unknown version" ? "0.0.0.1" : Version, fault == "short pin" ? pin[..63] : pin, StandIns.NewDirectory()));
     }
 }
