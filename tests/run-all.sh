@@ -28,4 +28,4 @@ xvfb=$!
 trap 'kill $xvfb 2> /dev/null || true; "$ROOT/stubs/stubs.sh" stop' EXIT
 stubs/stubs.sh start
 
-DISPLAY=":$display" "$WINE" out/setup-tests/Minovel.Setup.Tests.exe
+DISPLAY=":$display" timeout 900 "$WINE" out/setup-tests/Minovel.Setup.Tests.exe
