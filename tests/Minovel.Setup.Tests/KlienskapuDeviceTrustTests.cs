@@ -44,7 +44,7 @@ public class KlienskapuDeviceTrustTests
     }
 
     [Fact]
-    public void Secrets_are_kept_DPAPI_protected_for_this_user_only()
+    public void Secrets_are_kept_DPAPI_protected_and_a_changed_byte_is_refused()
     {
         var store = new DpapiSecretStore();
         var protectedText = store.ProtectToBase64("private key");
