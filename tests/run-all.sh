@@ -29,3 +29,14 @@ trap 'kill $xvfb 2> /dev/null || true; "$ROOT/stubs/stubs.sh" stop' EXIT
 stubs/stubs.sh start
 
 DISPLAY=":$display" timeout 900 "$WINE" out/setup-tests/Minovel.Setup.Tests.exe
+
+# The start: the setup program records its evidence, downloads the core from the stand-in release host,
+# verifies it and refuses it, since the stand-in core is not the pinned one (exit 1603; Wine passes on 67).
+dotnet publish 002_Minovel/Minovel.Setup.csproj -r win-x64 --self-contained -c Release -o out/setup -v q -nologo
+code=0
+DISPLAY=":$display" timeout 300 "$WINE" out/setup/Minovel.Setup.exe --silent > out/setup-start.log 2>&1 || code=$?
+evidence=$(ls -t "$WINEPREFIX"/drive_c/ProgramData/Minovel/InstallerEvidence/ProcessLinks/*/process.json 2> /dev/null | head -n 1 || true)
+if [ "$code" != 67 ] || ! grep -q "A host csomagja" out/setup-start.log || ! grep -qs '"package-entry"' "$evidence"; then
+  echo "setup start: 0 passed, 1 failed (exit $code)"; cat out/setup-start.log; exit 1
+fi
+echo "setup start: 1 passed, 0 failed"
