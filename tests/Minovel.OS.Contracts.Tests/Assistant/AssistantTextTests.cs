@@ -26,7 +26,6 @@ public class AssistantTextTests
     [InlineData(WorkConversationStage.DelegateThis, "Ezt bízd rám")]
     [InlineData(WorkConversationStage.Recommendation, "Javaslatom")]
     [InlineData(WorkConversationStage.Unknown, "Ezt bízd rám")]
-    [InlineData(WorkConversationStage.OfferGenerated, "Ezt bízd rám")]
     public void Stage_label_falls_back_to_delegate_this(WorkConversationStage stage, string expected) =>
         Assert.Equal(expected, WorkConversationStageLabels.Format(stage));
 

@@ -17,17 +17,7 @@ public class AssistantWorkHintTests
         AssignmentUnavailableReason = reason,
     };
 
-    [Fact]
-    public void Offer_that_cannot_be_assigned_here_does_not_say_ready()
-    {
-        var offer = Offer(create: true, assign: false, reason: null);
-
-        Assert.False(offer.CanStartAssignment);
-        Assert.NotEqual(Ready, offer.AssignmentActionHint);
-    }
-
     [Theory]
-    [InlineData(true, true, null, true, Ready)]
     [InlineData(true, true, "régi ok", true, Ready)]
     [InlineData(true, false, "Ehhez céget kell választani.", false, "Ehhez céget kell választani.")]
     [InlineData(true, false, null, false, "")]

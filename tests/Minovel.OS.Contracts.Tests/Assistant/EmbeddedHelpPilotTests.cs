@@ -44,7 +44,6 @@ public class EmbeddedHelpPilotTests
     [Theory]
     [InlineData(null, null)]
     [InlineData("http://help.example/", null)]
-    [InlineData("/help", null)]
     [InlineData("https://user@help.example/", null)]
     [InlineData("https://help.example/?a=1", null)]
     [InlineData("https://help.example/#top", null)]

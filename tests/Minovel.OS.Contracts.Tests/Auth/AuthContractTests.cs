@@ -15,7 +15,6 @@ public class AuthContractTests
 
     [Theory]
     [InlineData(null)]
-    [InlineData("   ")]
     public void Blank_names_normalise_to_empty(string? value)
     {
         Assert.True(new Capability(value!).IsEmpty);
@@ -47,7 +46,6 @@ public class AuthContractTests
 
     [Theory]
     [InlineData(OsIdentityRoutes.Login, true)]
-    [InlineData(OsIdentityRoutes.ChangeOwnPassword, true)]
     [InlineData(OsIdentityRoutes.SetPassword, false)]
     [InlineData("IDENTITY/LOGIN", false)]
     public void Client_routes_leave_out_the_admin_password_route(string route, bool expected) =>

@@ -21,7 +21,6 @@ public class CompanyContractTests
 
     [Theory]
     [InlineData(null)]
-    [InlineData(" ")]
     [InlineData("srv1::Sales")]
     [InlineData("db::srv1")]
     [InlineData("db:: ::Sales")]

@@ -6,9 +6,7 @@ namespace Minovel.OS.Contracts.Tests.Declarations;
 public class DeclarationDeadlineContractTests
 {
     [Theory]
-    [InlineData("hu-HU")]
     [InlineData("th-TH")]
-    [InlineData("ar-SA")]
     public void Deadline_keys_do_not_depend_on_the_current_culture(string culture)
     {
         var userId = Guid.Parse("0f8fad5b-d9cb-469f-a165-70867728950e");

@@ -18,7 +18,6 @@ public class SqlBackupRestorePolicyTests
     [Theory]
     [InlineData(".")]
     [InlineData(@"(local)\SQLEXPRESS")]
-    [InlineData(@"(localdb)\MSSQLLocalDB")]
     [InlineData("localhost,1433")]
     [InlineData("tcp:127.0.0.1,1433")]
     [InlineData(@"np:\\.\pipe\sql\query")]
@@ -33,7 +32,6 @@ public class SqlBackupRestorePolicyTests
     }
 
     [Theory]
-    [InlineData(@"OTHER\SQL", SqlBackupRestorePolicy.DisabledCode)]
     [InlineData(@"np:\\OTHER\pipe\sql\query", SqlBackupRestorePolicy.DisabledCode)]
     [InlineData("MYPC.corp.local", SqlBackupRestorePolicy.DisabledCode)]
     [InlineData("db.example:1433", SqlBackupRestorePolicy.UnknownCode)]

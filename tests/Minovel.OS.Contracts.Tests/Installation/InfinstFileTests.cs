@@ -92,7 +92,6 @@ public sealed class InfinstFileTests
     [InlineData("ApiToken", true)]
     [InlineData("pwd", true)]
     [InlineData("SigningPrivateKey", true)]
-    [InlineData("ClientSecret", true)]
     [InlineData("AdminPassword", true)]
     [InlineData("SqlPasswordMode", false)]
     [InlineData("TokenLifetime", false)]

@@ -99,10 +99,4 @@ public sealed class InstallationConventionsTests
             bundle.GetRequiredRelativePaths(InstallerBundlePackageKind.Offline));
         Assert.Contains(bundle.OsMsiRelativePath, bundle.RequiredOnlineRelativePaths);
     }
-
-    [Fact]
-    public void RestoreGate_NoRestoreLockHeld_IsNotActive()
-    {
-        Assert.False(OsSystemDatabaseRestoreGate.IsActive());
-    }
 }

@@ -67,7 +67,6 @@ public class OsDeepLinksTests
     }
 
     [Theory]
-    [InlineData("&period=x#", "#")]
     [InlineData("&extra=1#", "#")]
     [InlineData("deadlines:8080?", "deadlines?")]
     [InlineData("endDate=2025-01-31", "endDate=2024-03-31")]

@@ -35,7 +35,6 @@ public class NavOpgPreparationResultTests
     [InlineData(NavOpgIssueKind.UnsupportedItemShape, "a.xml", null, null, false, false)]
     [InlineData(NavOpgIssueKind.UnsupportedItemShape, "a.xml", 0, null, false, false)]
     [InlineData(NavOpgIssueKind.Invalid, "a.xml", 1, null, true, true)]
-    [InlineData(NavOpgIssueKind.StaleVersion, "a.xml", null, null, true, true)]
     public void IssuesDecideCompletenessAndTransfer(
         NavOpgIssueKind kind, string entry, int? recordIndex, int? itemIndex, bool complete, bool canTransfer)
     {

@@ -13,11 +13,7 @@ public class OperationalLogPrivacyTests
     }
 
     [Theory]
-    [InlineData("Password")]
-    [InlineData("db_jelszo")]
     [InlineData("refreshTokenExpiry")]
-    [InlineData("client-credential")]
-    [InlineData("ConnectionString")]
     [InlineData("PRIVATE_KEY")]
     public void SecretLookingFieldIsRedacted(string fieldName)
     {

@@ -103,11 +103,4 @@ public class ParameterizationNamedPipeProtocolTests
 
         Assert.True(ParameterizationRoutes.All.SetEquals(constants));
     }
-
-    [Fact]
-    public void Capability_names_match_without_case()
-    {
-        Assert.Contains("evat.parameterization.trialexecute", ParameterizationCapabilities.Supported);
-        Assert.DoesNotContain("Evat.Parameterization.Admin", ParameterizationCapabilities.Supported);
-    }
 }

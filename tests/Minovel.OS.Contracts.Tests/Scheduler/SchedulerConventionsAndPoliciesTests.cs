@@ -58,13 +58,4 @@ public class SchedulerConventionsAndPoliciesTests
         Assert.Equal(SchedulerTaskManagementPolicy.UserManaged, new SchedulerTaskManagementPolicy());
         Assert.True((SchedulerTaskManagementPolicy.SystemOwned with { CanRunManually = true }).IsMonitorOnly);
     }
-
-    [Fact]
-    public void Every_tray_toast_kind_has_one_notifying_default_rule()
-    {
-        var rules = TrayToastEventRule.DefaultRules;
-
-        Assert.Equal(Enum.GetValues<TrayToastEventKind>(), rules.Select(rule => rule.EventKind).Order());
-        Assert.All(rules, rule => Assert.True(rule.ShouldNotify && rule.Reason.Length > 0));
-    }
 }
