@@ -156,12 +156,16 @@ public sealed class InfinstParser
         ValidateRequiredShape(sections, issues);
         ValidateSignatureShape(sections, issues);
         ValidateUpdateChannel(sections, issues);
-        // Conversion errors found while building the plan are added to issues after this check, so
-        // a plan can be returned alongside INVALID_INTEGER, INVALID_BOOLEAN or INVALID_DATETIME
-        // errors.
+        // Conversion errors (INVALID_INTEGER, INVALID_BOOLEAN, INVALID_DATETIME) are found while
+        // the plan is built, so the check runs again before a plan is returned.
         var plan = issues.Exists(issue => issue.Severity == InfinstIssueSeverity.Error)
             ? null
             : CreateInstallPlan(sections, issues);
+        if (issues.Exists(issue => issue.Severity == InfinstIssueSeverity.Error))
+        {
+            plan = null;
+        }
+
         return new InfinstParseResult(plan, FreezeSections(sections), issues);
     }
 

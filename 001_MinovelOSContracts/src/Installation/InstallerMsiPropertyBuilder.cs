@@ -121,10 +121,10 @@ public sealed class InstallerMsiPropertyBuilder
             return endpoint;
         }
 
-        // A loopback endpoint is only kept for the client-server profile; otherwise it is dropped
-        // as unusable from other machines.
+        // A loopback endpoint is dropped for the client-server profile as unusable from other
+        // machines; a single-machine install keeps it.
         if (IsLocalHost(uri.Host)
-            && !ResolveOsDeploymentProfile(plan).Equals("client-server", StringComparison.OrdinalIgnoreCase))
+            && ResolveOsDeploymentProfile(plan).Equals("client-server", StringComparison.OrdinalIgnoreCase))
         {
             return string.Empty;
         }

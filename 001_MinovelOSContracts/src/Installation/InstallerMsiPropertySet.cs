@@ -47,8 +47,9 @@ public sealed record InstallerMsiPropertySet
     }
 
     /// <summary>
-    /// Empty values are quoted so NAME="" still passes an explicit empty value.
+    /// Empty values are quoted so NAME="" still passes an explicit empty value; a value holding a
+    /// double quote is quoted so that quote can be doubled.
     /// </summary>
     private static bool RequiresQuoting(string value)
-        => value.Length == 0 || value.Any(char.IsWhiteSpace);
+        => value.Length == 0 || value.Any(char.IsWhiteSpace) || value.Contains('"');
 }

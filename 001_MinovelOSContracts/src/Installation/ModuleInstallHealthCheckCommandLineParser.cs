@@ -62,13 +62,13 @@ public sealed class ModuleInstallHealthCheckCommandLineParser
             {
                 if (TryReadValue(args, ref index, argument, issues, out var output))
                 {
-                    // "text" leaves OutputJson untouched. Because nothing resets it, "--json
-                    // --output text" still produces JSON.
-                    if (output.Equals("json", StringComparison.OrdinalIgnoreCase))
+                    // "text" clears OutputJson, so "--json --output text" produces text.
+                    if (output.Equals("json", StringComparison.OrdinalIgnoreCase) ||
+                        output.Equals("text", StringComparison.OrdinalIgnoreCase))
                     {
-                        request = request with { OutputJson = true };
+                        request = request with { OutputJson = output.Equals("json", StringComparison.OrdinalIgnoreCase) };
                     }
-                    else if (!output.Equals("text", StringComparison.OrdinalIgnoreCase))
+                    else
                     {
                         issues.Add("The --output value must be 'text' or 'json'.");
                     }

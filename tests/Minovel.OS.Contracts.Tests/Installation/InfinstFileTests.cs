@@ -41,6 +41,7 @@ public sealed class InfinstFileTests
         var result = new InfinstParser().Parse(Valid.Replace(line, replacement));
 
         Assert.False(result.Succeeded);
+        Assert.Null(result.Plan);
         var issue = Assert.Single(result.Issues, issue => issue.Severity == InfinstIssueSeverity.Error);
         Assert.Equal((code, lineNumber), (issue.Code, issue.LineNumber));
     }

@@ -10,12 +10,12 @@ public sealed class InstallerMsiPropertyTests
         var properties = new InstallerMsiPropertyBuilder().BuildOsMsiProperties(InstallTestData.ParseSingleMachine());
 
         var values = properties.AsDictionary();
-        Assert.Equal(("48731", "localhost", ""), (values["OS_SERVICE_PORT"], values["OS_BIND_ADDRESS"], values["OS_PUBLIC_ENDPOINT"]));
+        Assert.Equal(("48731", "localhost", "https://localhost:48731"), (values["OS_SERVICE_PORT"], values["OS_BIND_ADDRESS"], values["OS_PUBLIC_ENDPOINT"]));
         Assert.Equal(("1433", "1434", "1435"), (values["SQL_TCP_PORT"], values["SQL_BROWSER_UDP_PORT"], values["SQL_COMPAT_TCP_PORT"]));
         Assert.Equal(("1", "1", "single-machine"), (values["INSTALL_SQL_EXPRESS"], values["INSTALL_OS_SERVICEHOST"], values["OS_DEPLOYMENT_PROFILE"]));
         Assert.Equal(("local-only", "127.0.0.1,1433", "MinovelOS"), (values["OS_FIREWALL_POLICY"], values["SQL_DATA_SOURCE"], values["OS_DB_NAME"]));
         var commandLine = properties.ToCommandLineArguments();
-        Assert.StartsWith("OS_SERVICE_PORT=48731 OS_BIND_ADDRESS=localhost OS_PUBLIC_ENDPOINT=\"\" ", commandLine);
+        Assert.StartsWith("OS_SERVICE_PORT=48731 OS_BIND_ADDRESS=localhost OS_PUBLIC_ENDPOINT=https://localhost:48731 ", commandLine);
         Assert.Contains(@" MINOVEL_SHARED_DATA_ROOT=C:\Infotéka\Adatmentés ", commandLine);
         Assert.Contains(" ADOBE_READER_INSTALL_ARGUMENTS=\"/sPB /rs /msi EULA_ACCEPT=YES\" ", commandLine);
     }
@@ -25,20 +25,20 @@ public sealed class InstallerMsiPropertyTests
     {
         var set = new InstallerMsiPropertySet
         {
-            Properties = [new("DIR", @"C:\Program Files\Infotéka\"), new("NOTE", "say \"hi\" now")]
+            Properties = [new("DIR", @"C:\Program Files\Infotéka\"), new("NOTE", "say \"hi\" now"), new("TAG", "a\"b")]
         };
 
-        Assert.Equal(@"DIR=""C:\Program Files\Infotéka\"" NOTE=""say """"hi"""" now""", set.ToCommandLineArguments());
+        Assert.Equal(@"DIR=""C:\Program Files\Infotéka\"" NOTE=""say """"hi"""" now"" TAG=""a""""b""", set.ToCommandLineArguments());
     }
 
     [Theory]
-    [InlineData("single-machine", "https://localhost:48731", "")]
-    [InlineData("single-machine", "https://127.0.0.1:48731", "")]
-    [InlineData("single-machine", "https://[::1]:48731", "")]
+    [InlineData("single-machine", "https://localhost:48731", "https://localhost:48731")]
     [InlineData("single-machine", "https://os.example.hu:9000/api?x=1", "https://os.example.hu:48731")]
-    [InlineData("server", "https://[::1]:48731", "https://[::1]:48731")]
+    [InlineData("server", "https://localhost:48731", "")]
+    [InlineData("server", "https://127.0.0.1:48731", "")]
+    [InlineData("server", "https://[::1]:48731", "")]
     [InlineData("client", "https://os.example.hu:48731", "")]
-    public void BuildOsMsiProperties_PublicEndpoint_DropsLoopbackOutsideServerProfiles(string installMode, string endpoint, string expected)
+    public void BuildOsMsiProperties_PublicEndpoint_DropsLoopbackForClientServer(string installMode, string endpoint, string expected)
     {
         var plan = InstallTestData.ParseSingleMachine();
         plan = plan with
