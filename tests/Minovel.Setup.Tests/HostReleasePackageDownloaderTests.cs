@@ -27,6 +27,10 @@ public class HostReleasePackageDownloaderTests
         using (var core = await downloader.OpenPinnedCoreAsync(Version, pin, work, cache, progress: step => phases.Add(step.Phase)))
             Assert.Equal(pin, Convert.ToHexString(SHA256.HashData(core)));
         Assert.Equal([HostReleaseDownloadPhase.CheckingCachedCore], phases);
+
+        // Without a protected cache the verified download itself is the handle handed over.
+        using (var core = await downloader.OpenPinnedCoreAsync(Version, pin, StandIns.NewDirectory(), null))
+            Assert.Equal(pin, Convert.ToHexString(SHA256.HashData(core)));
     }
 
     [Fact]
@@ -46,6 +50,7 @@ public class HostReleasePackageDownloaderTests
 
     [Theory]
     [InlineData("one byte other than pinned", typeof(InvalidDataException))]
+    [InlineData("one byte other than pinned, cached", typeof(InvalidDataException))]
     [InlineData("short pin", typeof(InvalidDataException))]
     [InlineData("role missing from the manifest", typeof(InvalidDataException))]
     [InlineData("unknown version", typeof(HttpRequestException))]
@@ -54,10 +59,16 @@ public class HostReleasePackageDownloaderTests
         using var http = new HttpClient();
         var downloader = new HostReleasePackageDownloader(http);
         var pinned = File.ReadAllBytes(Served);
-        if (fault == "one byte other than pinned") pinned[pinned.Length / 2] ^= 1;
+        if (fault.StartsWith("one byte other than pinned")) pinned[pinned.Length / 2] ^= 1;
         var pin = Convert.ToHexString(SHA256.HashData(pinned));
-        await Assert.ThrowsAsync(refusal, () => fault == "role missing from the manifest"
-            ? downloader.DownloadAsync("stable", Version, "packager", StandIns.NewDirectory())
-            : downloader.DownloadPinnedCoreAsync(fault == "unknown version" ? "0.0.0.1" : Version, fault == "short pin" ? pin[..63] : pin, StandIns.NewDirectory()));
+        var cache = StandIns.NewDirectory();
+        await Assert.ThrowsAsync(refusal, () => fault switch
+        {
+            "role missing from the manifest" => downloader.DownloadAsync("stable", Version, "packager", StandIns.NewDirectory()),
+            "one byte other than pinned, cached" => downloader.OpenPinnedCoreAsync(Version, pin, StandIns.NewDirectory(), cache),
+            _ => downloader.DownloadPinnedCoreAsync(fault == "unknown version" ? "0.0.0.1" : Version, fault == "short pin" ? pin[..63] : pin, StandIns.NewDirectory())
+        });
+        // A refused core leaves no handle open on what it wrote to the cache.
+        foreach (var file in Directory.GetFiles(cache, "*", SearchOption.AllDirectories)) File.Delete(file);
     }
 }

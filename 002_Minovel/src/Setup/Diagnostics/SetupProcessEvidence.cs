@@ -280,9 +280,9 @@ internal sealed class SetupProcessEvidence : IDisposable
             // run ends in the warning below.
             using var archive = ZipFile.Open(Path.Combine(directory, "process-chain-support.zip"), ZipArchiveMode.Create);
             var matched = 0;
-            var scanned = 0;
             foreach (var root in roots.Distinct(StringComparer.OrdinalIgnoreCase))
             {
+                var scanned = 0;
                 // Ends as the outcome of the last candidate handled; a later skip overwrites an
                 // earlier one.
                 var status = "absent";

@@ -156,29 +156,33 @@ internal sealed class HostReleasePackageDownloader
             FileStream target = cachePath is null
                 ? File.Create(path)
                 : new FileStream(cachePath, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None, 128 * 1024, useAsync: true);
-            // When the core handle is handed to the caller, it is not disposed here. Otherwise
-            // disposal happens on every exit, including a failed hash.
-            await using var owner = openCore && cachePath is not null ? null : target;
-            using var algorithm = System.Security.Cryptography.IncrementalHash.CreateHash(System.Security.Cryptography.HashAlgorithmName.SHA256);
-            var buffer = new byte[128 * 1024]; long total = 0;
-            while (true)
+            // When the core handle is handed to the caller, it is not disposed here, except on a
+            // failure below. Otherwise disposal happens on every exit, including a failed hash.
+            await using var owner = openCore ? null : target;
+            try
             {
-                var read = await source.ReadAsync(buffer, cancellationToken).ConfigureAwait(false);
-                if (read == 0) break;
-                total += read;
-                // Reading stops as soon as the stream exceeds the expected size, which bounds the
-                // disk written even when the header understates the body.
-                if (total > expectedSize) throw new InvalidDataException("A host csomagja nagyobb a vártnál.");
-                algorithm.AppendData(buffer, 0, read);
-                await target.WriteAsync(buffer.AsMemory(0, read), cancellationToken).ConfigureAwait(false);
-                progress?.Invoke(new(HostReleaseDownloadPhase.Downloading, total, expectedSize));
+                using var algorithm = System.Security.Cryptography.IncrementalHash.CreateHash(System.Security.Cryptography.HashAlgorithmName.SHA256);
+                var buffer = new byte[128 * 1024]; long total = 0;
+                while (true)
+                {
+                    var read = await source.ReadAsync(buffer, cancellationToken).ConfigureAwait(false);
+                    if (read == 0) break;
+                    total += read;
+                    // Reading stops as soon as the stream exceeds the expected size, which bounds the
+                    // disk written even when the header understates the body.
+                    if (total > expectedSize) throw new InvalidDataException("A host csomagja nagyobb a vártnál.");
+                    algorithm.AppendData(buffer, 0, read);
+                    await target.WriteAsync(buffer.AsMemory(0, read), cancellationToken).ConfigureAwait(false);
+                    progress?.Invoke(new(HostReleaseDownloadPhase.Downloading, total, expectedSize));
+                }
+                await target.FlushAsync(cancellationToken).ConfigureAwait(false);
+                // The length and the hash are checked only after the full write and flush. A mismatch
+                // leaves the bytes already written at the path or cache path.
+                if (target.Length != expectedSize || !Convert.ToHexString(algorithm.GetHashAndReset()).Equals(hash, StringComparison.OrdinalIgnoreCase))
+                    throw new InvalidDataException("A host csomagja sérült vagy elavult.");
+                if (cachePath is null) { target.Position = 0; return (path, openCore ? target : null); }
             }
-            await target.FlushAsync(cancellationToken).ConfigureAwait(false);
-            // The length and the hash are checked only after the full write and flush. A mismatch
-            // leaves the bytes already written at the path or cache path.
-            if (target.Length != expectedSize || !Convert.ToHexString(algorithm.GetHashAndReset()).Equals(hash, StringComparison.OrdinalIgnoreCase))
-                throw new InvalidDataException("A host csomagja sérült vagy elavult.");
-            if (cachePath is null) return (path, null);
+            catch when (openCore) { await target.DisposeAsync().ConfigureAwait(false); throw; }
             var core = target;
             // The handle is rewound so that the cache copy and the caller both read from the
             // start.
