@@ -15,7 +15,7 @@ WINE=/usr/lib/wine/wine64
 export WINEPREFIX="${WINEPREFIX:-$WORK/wineprefix}" WINEDEBUG="${WINEDEBUG:--all}"
 mkdir -p "$WORK"
 
-dotnet publish "$ROOT/002_Minovel/Minovel.Setup.csproj" -r win-x64 --self-contained -c Release -o "$WORK/publish" -v q -nologo -clp:ErrorsOnly
+dotnet publish "$ROOT/Minovel/Minovel.Setup.csproj" -r win-x64 --self-contained -c Release -o "$WORK/publish" -v q -nologo -clp:ErrorsOnly
 "$ROOT/stubs/stubs.sh" start
 
 if [ ! -d "$WINEPREFIX/drive_c" ]; then

@@ -15,7 +15,7 @@ ROOT="$(cd "$(dirname "$0")/.." && pwd)"
 STATE="${MINOVEL_STUBS_STATE:-/tmp/minovel-stubs}"
 PKI="$STATE/pki"
 STANDINS="release-host server-health device-trust"
-VERSION="$(sed -n 's/.*Version = "\(.*\)";.*/\1/p' "$ROOT/002_Minovel/src/eVAT/Setup/PackageEntry/PackageBuildInfo.cs")"
+VERSION="$(sed -n 's/.*Version = "\(.*\)";.*/\1/p' "$ROOT/Minovel/src/eVAT/Setup/PackageEntry/PackageBuildInfo.cs")"
 
 # launch <name> <command...>: runs the command in the background, its output in $STATE/<name>.log.
 launch() {
