@@ -37,7 +37,7 @@ public sealed record InstallPortFallbackPolicy
             candidate += Step;
             // For SqlServer, landing on 1434 or 1435 (the Browser and compatibility ports) adds
             // steps and shifts every later candidate. From 1432, attempt 2 gives 1436.
-            while (purpose == InstallationPortPurpose.SqlServer && candidate is 1434 or 1435)
+            while (purpose == InstallationPortPurpose.SqlServer && candidate is InstallationDefaults.SqlBrowserUdpPort or InstallationDefaults.SqlCompatibilityTcpPort)
             {
                 candidate += Step;
             }

@@ -58,8 +58,8 @@ public sealed class InstallerMsiPropertyBuilder
             new(OsFirewallRemoteAddressesProperty, ResolveOsFirewallRemoteAddresses(plan)),
             new(SqlFirewallPolicyProperty, ResolveSqlFirewallPolicy(plan)),
             new(SqlTcpPortProperty, ResolveSqlTcpPort(plan).ToString(System.Globalization.CultureInfo.InvariantCulture)),
-            new(SqlBrowserUdpPortProperty, 1434.ToString(System.Globalization.CultureInfo.InvariantCulture)),
-            new(SqlCompatibilityTcpPortProperty, 1435.ToString(System.Globalization.CultureInfo.InvariantCulture)),
+            new(SqlBrowserUdpPortProperty, InstallationDefaults.SqlBrowserUdpPort.ToString(System.Globalization.CultureInfo.InvariantCulture)),
+            new(SqlCompatibilityTcpPortProperty, InstallationDefaults.SqlCompatibilityTcpPort.ToString(System.Globalization.CultureInfo.InvariantCulture)),
             new(ConfigureSqlTcpPortProperty, RequiresSqlExpress(plan) ? "1" : "0"),
             new(InstallSqlExpressProperty, RequiresSqlExpress(plan) ? "1" : "0"),
             new(InstallOsServiceHostProperty, IsClientInstall(plan) ? "0" : "1"),
@@ -87,7 +87,7 @@ public sealed class InstallerMsiPropertyBuilder
     /// Falls back to 48731 when the plan leaves the port unset.
     /// </summary>
     private static int ResolveOsServicePort(InstallPlan plan)
-        => plan.OS.Port ?? 48731;
+        => plan.OS.Port ?? InstallationDefaults.OsServicePort;
 
     private static string ResolveOsBindAddress(InstallPlan plan)
     {
@@ -201,7 +201,7 @@ public sealed class InstallerMsiPropertyBuilder
     }
 
     private static int ResolveSqlTcpPort(InstallPlan plan)
-        => plan.SQL.TargetTcpPort ?? 1433;
+        => plan.SQL.TargetTcpPort ?? InstallationDefaults.SqlServerTcpPort;
 
     private static string ResolveSqlInstanceName(InstallPlan plan)
     {

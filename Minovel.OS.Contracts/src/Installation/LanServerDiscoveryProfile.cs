@@ -15,7 +15,7 @@ public sealed record LanServerDiscoveryProfile
     /// <summary>
     /// With the defaults, ports 48731 through 48740 are tried, ten in all.
     /// </summary>
-    public int StartPort { get; init; } = 48731;
+    public int StartPort { get; init; } = InstallationDefaults.OsServicePort;
 
     public int MaxPortAttempts { get; init; } = 10;
 

@@ -38,7 +38,7 @@ public sealed record ModuleInstallerPlanOptions
 
     public string Endpoint { get; init; } = string.Empty;
 
-    public int OsPort { get; init; } = 48731;
+    public int OsPort { get; init; } = InstallationDefaults.OsServicePort;
 
     public string SqlMode { get; init; } = "express-local";
 
@@ -61,7 +61,7 @@ public sealed record ModuleInstallerPlanOptions
     /// <summary>
     /// Nullable, so a null size can be expressed separately from a known byte count.
     /// </summary>
-    public long? SqlExpressPayloadSizeBytes { get; init; } = 279_293_816;
+    public long? SqlExpressPayloadSizeBytes { get; init; } = InstallationDefaults.SqlExpressPayloadSizeBytes;
 
     public string SqlExpressPayloadHashAlgorithm { get; init; } = "sha512";
 
@@ -89,7 +89,7 @@ public sealed record ModuleInstallerPlanOptions
 
     public string SqlInstanceName { get; init; } = "MINOVEL_SQL";
 
-    public int SqlTcpPort { get; init; } = 1433;
+    public int SqlTcpPort { get; init; } = InstallationDefaults.SqlServerTcpPort;
 
     public string FactorySqlCredentialProfile { get; init; } = "minovel-documented-default";
 
