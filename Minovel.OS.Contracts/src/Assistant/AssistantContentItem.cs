@@ -31,7 +31,7 @@ public sealed record AssistantContentItem
     /// <summary>Projection this item is written for. Defaults to "ProductUsage".</summary>
     public string Projection { get; init; } = "ProductUsage";
     /// <summary>
-    /// False while Refactor Studio draft is pending review (path 5 of dual authoring).
+    /// False while a Refactor Studio draft is pending review.
     /// The retrieval surface must never return an item where IsApproved = false.
     /// </summary>
     public bool IsApproved { get; init; }

@@ -3,7 +3,7 @@ namespace Minovel.OS.Contracts.Installation;
 /// <summary>
 /// Plan for one Minovel.Business module install.
 ///
-/// Phase 1 keeps this descriptive. The boot path reads these fields for planning
+/// This plan is descriptive. The boot path reads these fields for planning
 /// only; system mutation is performed later by Minovel.BootStrap through
 /// Minovel.Updater.
 /// </summary>

@@ -30,7 +30,7 @@ public class AssistantTextTests
         Assert.Equal(expected, WorkConversationStageLabels.Format(stage));
 
     [Fact]
-    public void Merged_work_enums_write_names_and_still_read_stored_numbers()
+    public void Work_enums_write_names_and_still_read_stored_numbers()
     {
         Assert.Equal("\"Working\"", JsonSerializer.Serialize(WorkConversationStage.Working));
         Assert.Equal(WorkConversationStage.OfferGenerated, JsonSerializer.Deserialize<WorkConversationStage>("20"));
