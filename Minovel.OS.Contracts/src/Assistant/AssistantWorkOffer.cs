@@ -69,8 +69,4 @@ public sealed record AssistantWorkOffer
     public string ModuleDeepLink { get; init; } = string.Empty;
 
     public int DisplayOrder { get; init; }
-
-    public AssistantWorkOffer()
-    {
-    }
 }

@@ -11,4 +11,3 @@ public sealed record CompanyOpeningDetailsItem(
     IReadOnlyList<CompanyOpeningPeriodStatus> Statuses,
     bool YearPlanAvailable,
     CompanyOpeningYearPlan Plan);
-#nullable disable

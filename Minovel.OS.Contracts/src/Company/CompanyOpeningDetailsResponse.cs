@@ -7,4 +7,3 @@ namespace Minovel.OS.Contracts.Company;
 /// </summary>
 public sealed record CompanyOpeningDetailsResponse(
     IReadOnlyList<CompanyOpeningDetailsItem> Items);
-#nullable disable

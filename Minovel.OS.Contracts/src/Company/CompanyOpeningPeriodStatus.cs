@@ -6,4 +6,3 @@ namespace Minovel.OS.Contracts.Company;
 public sealed record CompanyOpeningPeriodStatus(
     string PeriodKey,
     string MetadataJson);
-#nullable disable

@@ -10,4 +10,3 @@ public sealed record CompanyOpeningYearPlan(
     int Year,
     bool IsCustom,
     IReadOnlyList<CompanyOpeningYearSegment> Segments);
-#nullable disable

@@ -9,4 +9,3 @@ public sealed record CompanyOpeningYearSegment(
     DateOnly FromDate,
     DateOnly ToDate,
     int VatIntervalType);
-#nullable disable

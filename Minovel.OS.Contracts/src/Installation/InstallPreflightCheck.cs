@@ -2,8 +2,6 @@
  * Holds the outcome of one preflight check, tagged with its port purpose, an optional port, a code
  * and a message. The three factories differ only in the status they set.
  */
-using InstallationPortPurpose = Minovel.OS.Contracts.Installation.InstallationPortPurpose;
-
 namespace Minovel.OS.Contracts.Installation;
 
 public sealed record InstallPreflightCheck

@@ -1,28 +1,7 @@
-using System.Diagnostics.CodeAnalysis;
-
 namespace Minovel.OS.Contracts.Nyugtaguard;
 
 public sealed record NyugtaguardCompanySettings
 {
-    /// <summary>
-    /// Used as the record copy constructor, so every `with` expression passes through here. Any new
-    /// property must be copied here or `with` resets it to its default. SetsRequiredMembers lets
-    /// this compile without an initializer for CompanyDatabaseKey.
-    /// </summary>
-    [SetsRequiredMembers]
-    private NyugtaguardCompanySettings(NyugtaguardCompanySettings original)
-    {
-        CompanyDatabaseKey = original.CompanyDatabaseKey;
-        Environment = original.Environment;
-        Enabled = original.Enabled;
-        APNumbers = original.APNumbers;
-        IntervalHours = original.IntervalHours;
-        Revision = original.Revision;
-        ApprovedByUserId = original.ApprovedByUserId;
-        UpdatedAtUtc = original.UpdatedAtUtc;
-        LegacyTransferEnabled = original.LegacyTransferEnabled;
-    }
-
     public required string CompanyDatabaseKey { get; init; }
 
     public NyugtaguardNavEnvironment Environment { get; init; }
