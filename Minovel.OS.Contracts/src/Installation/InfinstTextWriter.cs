@@ -70,7 +70,7 @@ public sealed class InfinstTextWriter
             // Dictionary<string, string>. Adding the key there keeps it inside the Install
             // section.
             var installSection = (Dictionary<string, string>)sections["Install"];
-            installSection["UpdateChannel"] = plan.Install.UpdateChannel!;
+            installSection["UpdateChannel"] = plan.Install.UpdateChannel;
         }
 
         // Runs before the merge loop, and because "Signature" is a standard name, that loop never

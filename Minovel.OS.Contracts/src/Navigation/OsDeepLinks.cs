@@ -200,7 +200,7 @@ public static class OsDeepLinks
             && route.StartDate.Value != default
             && route.EndDate is not null
             && route.StartDate <= route.EndDate
-            && route.StartDate!.Value.Year == route.EndDate!.Value.Year
+            && route.StartDate.Value.Year == route.EndDate.Value.Year
             && route.Taxpayer8 is { Length: 8 } taxpayer
             && taxpayer.All(char.IsAsciiDigit);
     }

@@ -111,10 +111,7 @@ public static class OperationalLogPrivacy
             return MissingValue;
         }
 
-        var chars = taxNumber
-            .Where(char.IsLetterOrDigit)
-            .ToArray();
-        var normalized = new string(chars);
+        var normalized = new string(taxNumber.Where(char.IsLetterOrDigit).ToArray());
         return normalized.Length >= 4
             ? $"{normalized[..4]}***"
             : "***";
