@@ -1,7 +1,5 @@
 /*
- * Describes one running desktop instance and a timestamped snapshot of all instances, serialized
- * with System.Text.Json. The snapshot pairs its instance list with a flag saying whether coverage
- * is unknown.
+ * Describes one running desktop instance, serialized with System.Text.Json.
  */
 using System.Text.Json.Serialization;
 

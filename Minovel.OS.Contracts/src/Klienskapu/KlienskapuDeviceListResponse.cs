@@ -1,7 +1,6 @@
 /*
  * Immutable records for device data: a list of device summaries, one sighting of a Windows account
- * with an optional session id and a stale flag, and an optional actor and reason for a status
- * change.
+ * with an optional session id and a stale flag.
  */
 using System;
 using System.Collections.Generic;
