@@ -204,10 +204,10 @@ internal sealed class SetupElevationBoundary
         var link = outputLinks[0]; if (!Regex.IsMatch(link.Kind, @"^\d{8}_\d{6}_\d{3}-[0-9a-f]{32}$") || !Guid.TryParse(link.Id, out var runId)) throw new IOException("A telepítőnapló hivatkozása hibás.");
         var result = Path.Combine(root, link.Kind, "result.json"); RequireNoReparse(result);
         if (new FileInfo(result).Length > 4 * 1024 * 1024) throw new IOException("A telepítőnapló túl nagy.");
-        using var document2 = JsonDocument.Parse(File.ReadAllText(result)); var r2 = document2.RootElement;
+        using var resultDocument = JsonDocument.Parse(File.ReadAllText(result)); var sealedResult = resultDocument.RootElement;
         // The sealed result must name the same run and correlation and must report successful
         // redaction.
-        if (r2.GetProperty("runId").GetGuid() != runId || r2.GetProperty("correlationId").GetGuid() != correlation || !r2.GetProperty("redaction").GetProperty("succeeded").GetBoolean()) throw new IOException("A lezárt, szűrt telepítőnapló nem igazolt.");
+        if (sealedResult.GetProperty("runId").GetGuid() != runId || sealedResult.GetProperty("correlationId").GetGuid() != correlation || !sealedResult.GetProperty("redaction").GetProperty("succeeded").GetBoolean()) throw new IOException("A lezárt, szűrt telepítőnapló nem igazolt.");
         return Path.Combine(root, link.Kind);
     }
     private static void CopyClosed(string source, string target)

@@ -132,7 +132,7 @@ internal sealed class SetupProcessEvidence : IDisposable
         }
         args = accepted.ToArray();
         // The inherited value must also be in "N" format, otherwise a fresh id starts a new chain.
-        return id ?? (Guid.TryParseExact(inherited, "N", out var inherited1) ? inherited1 : Guid.NewGuid());
+        return id ?? (Guid.TryParseExact(inherited, "N", out var inheritedId) ? inheritedId : Guid.NewGuid());
     }
 
     internal static SetupProcessEvidence CreateForTest(Guid id, string root)

@@ -16,12 +16,12 @@ internal sealed class HostReleasePackageDownloader
     /// The first character must be alphanumeric, so a manifest id can never start with a dot or a
     /// separator.
     /// </summary>
-    private static readonly Regex Segment = new("^[a-zA-Z0-9][a-zA-Z0-9._-]*$", RegexOptions.CultureInvariant);
+    private static readonly Regex SegmentPattern = new("^[a-zA-Z0-9][a-zA-Z0-9._-]*$", RegexOptions.CultureInvariant);
     /// <summary>
     /// Exactly 64 hex characters, the length of a SHA-256 digest in hex; either case is accepted
     /// because comparisons ignore case.
     /// </summary>
-    private static readonly Regex Hash = new("^[a-fA-F0-9]{64}$", RegexOptions.CultureInvariant);
+    private static readonly Regex HashPattern = new("^[a-fA-F0-9]{64}$", RegexOptions.CultureInvariant);
     private HttpClient httpClient;
     /// <summary>
     /// The manifest limit is 1 MiB (1,048,576 bytes) and the file limit is 20 GiB (20 ×
@@ -90,10 +90,10 @@ internal sealed class HostReleasePackageDownloader
             if (readManifest.RootElement.TryGetProperty("channel", out var manifestChannelEl) && manifestChannelEl.GetString() != channel) throw new InvalidDataException($"A host {channel} csatornakérésre {manifestChannelEl.GetString()}-csatorna kiadásjegyzéket adott.");
             // The "packager" role has its version checked against the core entry.
             var entryRole = role == "packager" ? "core" : role;
-            var e = artifacts.First(item => item.GetProperty("role").GetString() == entryRole);
+            var entry = artifacts.First(item => item.GetProperty("role").GetString() == entryRole);
             // "current" skips the version match, so whatever version the manifest lists is
             // accepted.
-            if (version != "current" && (e.GetProperty("version").GetString() != version)) throw new InvalidDataException("A host kiadásjegyzéke nem a kérett verziót adta.");
+            if (version != "current" && (entry.GetProperty("version").GetString() != version)) throw new InvalidDataException("A host kiadásjegyzéke nem a kérett verziót adta.");
             // This line is only a presence check. GetProperty throws KeyNotFoundException when
             // "layout" is missing.
             readManifest.RootElement.GetProperty("layout");
@@ -116,7 +116,7 @@ internal sealed class HostReleasePackageDownloader
             long? size = role == "core" ? null : artifact.GetProperty("sizeBytes").GetInt64();
             // The hash must be hex of SHA-256 length, and a declared size must fall in the range 0
             // to 20 GiB inclusive.
-            if (!Hash.IsMatch(hash) || (size is { } verified && (verified is < 0 or > FileLimit))) throw new InvalidDataException("A host kiadásjegyzéke érvénytelen.");
+            if (!HashPattern.IsMatch(hash) || (size is { } declared && (declared is < 0 or > FileLimit))) throw new InvalidDataException("A host kiadásjegyzéke érvénytelen.");
             var expectedSize = size ?? long.Parse(System.Text.Encoding.UTF8.GetString(await ReadLimitedAsync(new Uri(folder, "app.zip.meta"), cancellationToken).ConfigureAwait(false)), System.Globalization.CultureInfo.InvariantCulture);
             // The cache file name combines the hash and the size, so bytes with a different pin
             // can never be reused. Only the core is ever cached.
@@ -243,7 +243,7 @@ internal sealed class HostReleasePackageDownloader
     /// "." and ".." match the pattern's allowed characters only after the first; they are listed
     /// explicitly to be sure.
     /// </summary>
-    private static bool IsSegment(string value) => value is { } && value is not ("." or "..") && Segment.IsMatch(value);
+    private static bool IsSegment(string value) => value is { } && value is not ("." or "..") && SegmentPattern.IsMatch(value);
     private async Task<byte[]> ReadLimitedAsync(Uri uri, CancellationToken cancellationToken)
     {
         using var response = await httpClient.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);

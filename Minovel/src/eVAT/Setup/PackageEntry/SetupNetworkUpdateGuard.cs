@@ -196,7 +196,7 @@ internal static class SetupNetworkUpdateGuard
     var recovery = operation.Equals("recovery", StringComparison.OrdinalIgnoreCase);
     if ((!single && !multi) || (single && isClient))
       return new(false, false, "Ismeretlen telepítési profil", "", "");
-    var verb = recovery ? "Félbemaradt frissítés helyreállítása"
+    var title = recovery ? "Félbemaradt frissítés helyreállítása"
       : repair ? $"Infotéka OS/eVAT {(single ? "helyi" : "hálózati")} javítása"
       : single ? "Infotéka OS/eVAT helyi frissítése"
       : "Hálózati frissítés – szerver először";
@@ -216,7 +216,7 @@ internal static class SetupNetworkUpdateGuard
           "ilyen kliensek. A szerver után a klienseket külön kell frissíteni.";
     // RemoteClients is true only for client-server on a non-client machine, which is exactly the
     // case where Check must get confirmation or refuse in silent mode.
-    return new(true, multi && !isClient, verb, body,
+    return new(true, multi && !isClient, title, body,
       recovery ? "Indulhat a helyreállítás?" : repair ? "Indulhat a javítás?" : "Indulhat a frissítés?");
   }
 

@@ -139,7 +139,7 @@ public sealed class KlienskapuDeviceClient
         }
 
         var effectiveChannel = state.LastChannel ?? channel;
-        var absoluteUri = _httpClient.BaseAddress is null
+        var verifyUri = _httpClient.BaseAddress is null
             ? new Uri("/klienskapu/devices/verify", UriKind.Relative)
             : new Uri(_httpClient.BaseAddress, "klienskapu/devices/verify");
         var timestampUnixSeconds = _timeProvider.GetUtcNow().ToUnixTimeSeconds();
@@ -151,7 +151,7 @@ public sealed class KlienskapuDeviceClient
             timestampUnixSeconds,
             proofNonce,
             HttpMethod.Post.Method,
-            ResolvePathAndQuery(absoluteUri));
+            ResolvePathAndQuery(verifyUri));
 
         var request = new KlienskapuVerifyDeviceRequest
         {
