@@ -183,17 +183,16 @@ internal sealed class HostReleasePackageDownloader
                 if (cachePath is null) { target.Position = 0; return (path, openCore ? target : null); }
             }
             catch when (openCore) { await target.DisposeAsync().ConfigureAwait(false); throw; }
-            var core = target;
             // The handle is rewound so that the cache copy and the caller both read from the
             // start.
             target.Position = 0;
             // Transaction-start uses this handle as the final admitted byte authority. A durable cache is
             // a warm path only; a cache-write failure must not discard a fully hashed, in-use setup handle.
-            if (openCore) { await TryCacheCoreAsync(core, cachePath, cancellationToken).ConfigureAwait(false); return (cachePath, core); }
+            if (openCore) { await TryCacheCoreAsync(target, cachePath, cancellationToken).ConfigureAwait(false); return (cachePath, target); }
             // The verified bytes are copied from the cache file. The still-open core handle
             // prevents other writers in the meantime, because the cache file was opened with
             // FileShare.None.
-            await using (core.ConfigureAwait(false)) await new FileStream(cachePath, FileMode.Open, FileAccess.Read, FileShare.None, 128 * 1024, useAsync: true).CopyToAsync(File.Create(path), cancellationToken).ConfigureAwait(false);
+            await using (target.ConfigureAwait(false)) await new FileStream(cachePath, FileMode.Open, FileAccess.Read, FileShare.None, 128 * 1024, useAsync: true).CopyToAsync(File.Create(path), cancellationToken).ConfigureAwait(false);
             return (path, null);
         }
         // This is reached only when no artifact matched a required role, which the earlier role

@@ -116,10 +116,10 @@ public sealed class KlienskapuDeviceClient
         request.Headers.TryAddWithoutValidation("X-Klienskapu-Proof-Version", "klienskapu-device-proof-v2");
         request.Headers.TryAddWithoutValidation("X-Klienskapu-Proof-Timestamp", timestampUnixSeconds.ToString(CultureInfo.InvariantCulture));
         request.Headers.TryAddWithoutValidation("X-Klienskapu-Proof-Nonce", proofNonce);
-        request.Headers.TryAddWithoutValidation("X-Klienskapu-Proof-Payload", proofPayload!);
+        request.Headers.TryAddWithoutValidation("X-Klienskapu-Proof-Payload", proofPayload);
         // Signs exactly the string sent in the payload header, so the server can check the
         // signature against that header.
-        request.Headers.TryAddWithoutValidation("X-Klienskapu-Proof-Signature", _stateStore.SignProof(state, proofPayload!));
+        request.Headers.TryAddWithoutValidation("X-Klienskapu-Proof-Signature", _stateStore.SignProof(state, proofPayload));
         request.Headers.TryAddWithoutValidation("X-Minovel-Access-Channel", effectiveChannel.ToString());
     }
 
@@ -163,7 +163,7 @@ public sealed class KlienskapuDeviceClient
             ProofTimestampUnixSeconds = timestampUnixSeconds,
             ProofNonce = proofNonce,
             ProofPayload = proofPayload,
-            ProofSignature = _stateStore.SignProof(state, proofPayload!)
+            ProofSignature = _stateStore.SignProof(state, proofPayload)
         };
 
         var response = await PostAsync<KlienskapuVerifyDeviceRequest, KlienskapuVerifyDeviceResponse>(
