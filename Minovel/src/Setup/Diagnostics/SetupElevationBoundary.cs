@@ -177,7 +177,7 @@ internal sealed class SetupElevationBoundary
             if (records.Count == 32) throw new IOException("Túl sok kapcsolt telepítőfolyamat.");
             var file = Path.Combine(directory, "process.json"); RequireNoReparse(file);
             // Files over 256 KiB are skipped, not rejected.
-            if (File.Exists(file) && new FileInfo(file).Length <= 262144)
+            if (File.Exists(file) && new FileInfo(file).Length <= SetupProcessEvidence.MaximumReportBytes)
             {
                 using var document = JsonDocument.Parse(File.ReadAllText(file));
                 var record = document.RootElement;

@@ -38,7 +38,7 @@ internal sealed class SetupProcessEvidence : IDisposable
     /// Export limits: a report file larger than 256 KiB is skipped, and scanning a root stops after
     /// 32 candidate directories.
     /// </summary>
-    private const int MaximumReportBytes = 256 * 1024;
+    internal const int MaximumReportBytes = 256 * 1024;
     private const int MaximumReports = 32;
     private static readonly JsonSerializerOptions JsonOptions = new()
     {
